@@ -1,0 +1,46 @@
+/// <summary>
+/// Raises attack power by a flat additionPower, 1 unless the condition data gives another value.
+/// </summary>
+public class ExtraPower : Condition, IModifyPower {
+    protected float additionPower = 1;
+
+    public override void onAddToChessman(Chessman chessman, object data, IAddonSender sender) {
+        base.onAddToChessman(chessman, data, sender);
+        ConditionData conditionData = data as ConditionData;
+        if (conditionData.param != null && conditionData.param.ContainsKey("additionPower")) {
+            additionPower = float.Parse(conditionData.param["additionPower"]);
+        }
+    }
+
+    public override string getBattleTitle() {
+        return DCLocalization.instance.Get("battleinfo_extra_power_title").Replace("{num}", additionPower.ToString());
+    }
+
+    public override string getBattleDescription() {
+        return DCLocalization.instance.Get("battleinfo_extra_power_desc").Replace("{num}", additionPower.ToString());
+    }
+
+    public override Condition.Category getCategory() {
+        return Condition.Category.ModifyPower;
+    }
+
+    public override int getWeight() {
+        return 100;
+    }
+
+    /// <summary>
+    /// Power is recomputed on activation and again on deactivation, so the bonus is added and then
+    /// withdrawn.
+    /// </summary>
+    protected override void _activate() {
+        _chessman.updatePower();
+    }
+
+    protected override void _deactivate() {
+        _chessman.updatePower();
+    }
+
+    public virtual float updatePower(float oldPower) {
+        return oldPower + additionPower;
+    }
+}

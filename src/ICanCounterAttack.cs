@@ -1,0 +1,6 @@
+/// <summary>
+/// Lets an object say whether it may strike back when attacked.
+/// </summary>
+public interface ICanCounterAttack {
+	 bool canCounterAttack();
+}

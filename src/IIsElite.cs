@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a unit as elite.
+/// </summary>
+public interface IIsElite {
+	bool isElite();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// An offset added to the unit's place in the battle order.
+/// </summary>
+public interface IModifyBattleOrder
+{
+	int getOrderOffset();
+}

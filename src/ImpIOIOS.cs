@@ -1,0 +1,224 @@
+using UnityEngine;
+using System;
+using System.IO;
+using System.Text;
+using System.Security.Cryptography;
+
+public class ImpIOIOS : IIO
+{
+    CryptoAES crypto;
+    
+    public ImpIOIOS()
+    {
+        string keyTail = "00XXXXXXXXXXXXXXXXXX";
+        string keyHead = "XXXXXXXXXXXXXXYOUR_AES";
+        string keyMiddle = "_KEY_PLACEHOLDER_00000";
+        
+        string key = keyHead + keyMiddle + keyTail;
+        key = key.Substring( 14, 32);
+        
+        string iv = "XXXXXXXXXXXXXXYOUR_AES_IV_PLACEHOLDER_00000000XXXXXXXXXXXXXXXXXX";
+        iv = iv.Substring( 14, 32);
+        
+        crypto = new CryptoAES( key, iv );
+    }
+    
+    
+    #region Read & Write
+    
+    public void removeFolder( string folder )
+    {
+        folder = Path.Combine( Application.persistentDataPath, folder);
+        DirectoryInfo directory = new DirectoryInfo( folder );
+        
+        if( directory.Exists )
+        {
+            directory.Delete( true );
+        }
+    }
+    
+    
+    public void removePersistentData( DCIo io, string filepath )
+    {
+        string fullpath = Path.Combine( Application.persistentDataPath, toPrivacy( filepath ) );
+        // remove file
+        File.Delete( fullpath );
+    }
+    
+    
+    public T readPersistentData<T>( DCIo io, string filepath ) where T : JsonData<T>
+    {
+        return null; 
+    }
+    
+    
+    public string readPersistentString( DCIo io, string filepath )
+    {
+        return null;
+    }
+    
+    
+    public void writePersistentData<T>( DCIo io, string filepath, JsonData<T> data )
+    {
+    }
+    
+    
+    public void writePersistentString( DCIo io, string filepath, string message)
+    {
+    }
+    
+    
+    public byte[] readByte( DCIo io, string filepath, bool decode )
+    {
+        filepath = Path.Combine( Application.persistentDataPath, filepath );
+        
+        if( File.Exists( filepath ) )
+        {
+            byte[] bytes = File.ReadAllBytes( filepath );
+            
+            if( bytes != null )
+            {
+                if( decode == true )
+                {
+                    bytes = decrypt( bytes);
+                }
+                
+                return bytes;
+            }
+            else
+            {
+                return null;
+            }
+        }
+        else
+        {
+            return null;
+        }
+    }
+    
+    
+    public byte[] readByte( DCIo io, string filepath, bool decode, out string hashString )
+    {
+        hashString = null;
+        filepath = Path.Combine( Application.persistentDataPath, filepath );
+        
+        if( File.Exists( filepath ) )
+        {
+            byte[] bytes = File.ReadAllBytes( filepath );
+            
+            if( bytes != null )
+            {
+                hashString = getHashBase64( bytes );
+                if( decode == true )
+                {
+                    bytes = decrypt( bytes );
+                }
+                return bytes;
+            }
+            else
+            {
+                return null;
+            }
+        }
+        else
+        {
+            return null;
+        }
+    }
+    
+    
+    public string getHashBase64( byte[] bytes )
+    {
+        if( bytes == null )
+        {
+            return null;
+        }
+        
+        MD5 hashAlgorithm = MD5CryptoServiceProvider.Create();
+        string hashString = System.Convert.ToBase64String( hashAlgorithm.ComputeHash( bytes ) );
+        hashAlgorithm.Clear();
+        
+        return hashString;
+    }
+    
+    
+    public bool writeByte( DCIo io, string filepath, byte[] bytes, bool encode )
+    {
+        filepath = Path.Combine( Application.persistentDataPath, filepath );
+        string folder = filepath.Substring( 0, filepath.LastIndexOf( '/' ) );
+        
+        if( Directory.Exists( folder ) == false )
+        {
+            Directory.CreateDirectory( folder );
+        }
+        
+        if (encode == true)
+        {
+            bytes = encrypt( bytes );
+        }
+        
+        try
+        {
+            File.WriteAllBytes( filepath, bytes );
+            return true;
+        }
+        catch( Exception e )
+        {
+            Debug.LogError( "write file failed. "+ filepath);
+            Debug.LogError( e.Message );
+            return false;
+        }
+    }
+    
+    
+    public string toPrivacy( string path)
+    {
+        MD5 hashAlgorithm = MD5CryptoServiceProvider.Create();
+        byte[] bytes = hashAlgorithm.ComputeHash( Encoding.UTF8.GetBytes( path ) );
+        return DCExtension.ToHex( bytes, false );
+    }
+    
+    
+    #endregion
+    
+    #region Encrypt & Decrypt
+    
+    public string encrypt( string message)
+    {
+        byte[] enc = crypto.encrypt( Encoding.UTF8.GetBytes( message ) );
+        // encode with base64
+        string s_password = System.Convert.ToBase64String(enc);
+        
+        return s_password;
+    }
+    
+    
+    public string decrypt( string secret)
+    {
+        // dencode with base64
+        byte[] bytes = System.Convert.FromBase64String( secret );
+        // decrypt
+        byte[] dec = crypto.decrypt( bytes );
+        
+        return Encoding.UTF8.GetString( dec );
+    }
+    
+    
+    public byte[] encrypt( byte[] bytes )
+    {
+        return crypto.encrypt( bytes );
+    }
+    
+    
+    public byte[] decrypt( byte[] bytes )
+    {
+        return crypto.decrypt( bytes );
+    }
+    
+    #endregion
+    
+    ~ImpIOIOS()
+    {
+        crypto = null;
+    }
+}

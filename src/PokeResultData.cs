@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PokeResultData
+{
+    public PlayerData player;
+    public PokeGameData pokeGame;
+}

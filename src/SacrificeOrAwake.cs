@@ -1,0 +1,117 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+using JsonFx.Json;
+
+/// <summary>
+/// Hero units may skip the sacrifice once the current turn number reaches turnNumber, which
+/// defaults to 3.
+/// </summary>
+public class SacrificeOrAwake : SacrificeOrContend
+{
+	int turnNumber = 3;
+	
+	public SacrificeOrAwake()
+	{
+	}
+	
+	public override void onAddToChessman(Chessman chessman, object data, IAddonSender sender)
+	{
+		_chessman = chessman;
+		_componentData = data as ChessmanComponentData;
+		
+		_implement = ScriptableObject.CreateInstance("ImpMoveToBattlefield") as ComponentImplement;
+
+		if (_componentData.param != null && _componentData.param.ContainsKey("ultimate"))
+		{
+			_isUltimate = bool.Parse(_componentData.param["ultimate"]);
+		}
+		
+		Dictionary<string, string> dict;
+		if (_componentData.param != null && _componentData.param.ContainsKey("param"))
+		{
+			dict = JsonReader.Deserialize<Dictionary<string, string>>(_componentData.param["param"]);
+		}
+		else
+		{
+			dict = null;
+		}
+		_implement.init(chessman, this, dict);
+		
+		if (_componentData.param != null && _componentData.param.ContainsKey("par1"))
+		{
+			oblationAmount = int.Parse(_componentData.param["par1"]);
+		}
+		
+		if (_componentData.param != null && _componentData.param.ContainsKey("par2"))
+		{
+			// par2 is the turn threshold. par1 is the sacrifice count.
+			turnNumber = int.Parse(_componentData.param["par2"]);
+		}
+	}
+	
+	public override bool canPlay()
+	{
+		if (_chessman.camp == DCPlayer.Camp.Dungeon)
+		{
+			if (!hasEnoughAllies())
+			{
+				return false;
+			}
+			return base.canPlay();
+		}
+		
+		GamePlayManager gm = GamePlayManager.instance;
+		
+		// With the default threshold of 3, turns 1 and 2 require enough allies, and from turn 3 on
+		// they do not.
+		if (gm.currentTurnNumber < turnNumber && !hasEnoughAllies())
+		{
+			return false;
+		}
+		
+		return base.canPlay();
+	}
+	
+	public override string getBattleTitle()
+	{
+		return DCLocalization.instance.Get("battleinfo_sacrifice_or_awake_title").Replace("{par1}", oblationAmount.ToString()).Replace("{par2}", turnNumber.ToString());
+	}
+	
+	public override string getBattleDescription()
+	{
+		return DCLocalization.instance.Get("battleinfo_sacrifice_or_awake_desc").Replace("{par1}", oblationAmount.ToString()).Replace("{par2}", turnNumber.ToString());
+	}
+	
+	protected override void enterHandStep ()
+	{
+		GamePlayManager gm = GamePlayManager.instance;
+		
+		// Before the threshold turn, sacrifices must be picked. From that turn on, placement goes
+		// straight to the valid squares.
+		if (gm.currentTurnNumber < turnNumber)
+		{
+			if (hasEnoughAllies())
+			{
+				if (canPlay())
+				{
+					showOblations(gm);
+				}
+				else
+				{
+					gm.stepController.breakSteps();
+					showCannotPlayDialog(gm);
+				}
+			}
+			else
+			{
+				gm.stepController.breakSteps();
+				showCannotPlayDialog(gm, DCLocalization.instance.Get("bf_not_enough_unit_for_sacrifice"));
+			}
+		}
+		else
+		{
+			showValidPositions(gm);
+		}
+	}
+}

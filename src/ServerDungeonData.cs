@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ServerDungeonData
+{
+    public string battleId;
+    public DungeonData dungeonData;
+}

@@ -1,0 +1,10 @@
+public class SmeltVersionData
+{
+    public int version;
+    public SpecialSmeltData[] result;
+
+    public SmeltVersionData()
+    {
+        this.version = -1;
+    }
+}

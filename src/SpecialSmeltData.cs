@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class SpecialSmeltData
+{
+    public string targetId;
+    public string[] material;
+    public int cost;
+}

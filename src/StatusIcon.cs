@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/**
+ * 状态图标
+ */
+public class StatusIcon : DCScriptBase
+{
+}
