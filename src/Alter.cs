@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Quaritix.Collections;
 
 /// <summary>
 /// Enter-battlefield ability that replaces enemies with newly created pieces of the alterId type,

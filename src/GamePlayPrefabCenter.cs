@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using StatusData;
 
 /// <summary>
 /// Takes battle-board objects from the shared resource pool, parents them under a board folder, and

@@ -1,4 +1,3 @@
-using Addon;
 
 /// <summary>
 /// An add-on can attach either to a component container or directly to a chessman, with a sender

@@ -1,4 +1,3 @@
-using DC;
 
 /// <summary>
 /// Two overloads: one checks an existing chessman, the other a chessman not yet placed, by its data

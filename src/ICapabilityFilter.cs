@@ -1,4 +1,3 @@
-using DC;
 
 /// <summary>
 /// Reports the capability filter level defined by UnitController.

@@ -1,4 +1,3 @@
-using DRAROVEX;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;

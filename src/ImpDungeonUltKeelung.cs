@@ -1,4 +1,3 @@
-using DRAROVEX;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using DCEvent;
 
 /// <summary>
 /// Alternates attacks: after the chessman fights, it rests through the next battle, then can attack

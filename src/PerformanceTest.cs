@@ -1,4 +1,3 @@
-using _DC;
 using UnityEngine;
 using System.Diagnostics;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections; 
 using JsonFx.Json;
-using DataAccess;
 
 /// <summary>
 /// Coroutines that bring a piece onto the board: each places it, animates it, and on success adds

@@ -1,6 +1,5 @@
 using UnityEngine;
 using JsonFx.Json;
-using JsonFx.Serialization;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;

@@ -1,4 +1,3 @@
-using UI.Event;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 /// <summary>
 /// Tests for "NearAddonStrategy": the dungeon places units from its hand next to units of the
