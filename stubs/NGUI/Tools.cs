@@ -19,6 +19,7 @@ public class EventDelegate
 	public EventDelegate(Callback call)
 	{
 		mCallback = call;
+		if (call == null) return;
 		MonoBehaviour target = call.Target as MonoBehaviour;
 		if (target != null && !call.Method.Name.Contains("<"))
 		{

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a poison condition; Detoxify finds poisons through it.
+/// </summary>
+public interface IPoison
+{
+}
