@@ -162,7 +162,7 @@ public class ActionOnBattlefield : ChessmanComponent, IChessmanAction
 		// Deaths caused by the action are resolved before the leader is marked as played.
 		yield return gm.StartCoroutine(GamePlayManager.instance.deadFlow.runDeadFlow());
 
-        if (_chessman.type == Chessman.ChessmanType.Leader && (DCGameManager.PlayerCamp.Mine == _chessman.camp))
+        if (_chessman.type == Chessman.ChessmanType.Leader && (DCPlayer.Camp.Hero == _chessman.camp))
         {
             gm.hero.didPlayedLeader(_chessman);
         }

@@ -171,7 +171,7 @@ public class Aura : ChessmanComponent, IAddonSender, IAura
 		{
 			result = gpm.bf.unitController.getNearChessman(_chessman.point, UnitController.CapabilityFilterLevel.ImmuneLeaderSkill);
 			// Self is added only when its filter level is below ImmuneLeaderSkill.
-			if (_chessman.cm.getCapabilityFilterLevel() < UnitController.CapabilityFilterLevel.ImmuneLeaderSkill)
+			if (_chessman.cm.getCapabilityFilterLevel() < (int)UnitController.CapabilityFilterLevel.ImmuneLeaderSkill)
 			{
 				result.Add(_chessman);
 			}

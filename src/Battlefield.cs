@@ -96,7 +96,7 @@ public class Battlefield : DCBase
         if(chessman.type == Chessman.ChessmanType.Leader)
         {
             // Leader in battlefield
-            if(chessman.camp == DCPlayer.Camp.Player)
+            if(chessman.camp == DCPlayer.Camp.Hero)
             {
                 // Leader slots are the stack positions after the two hand slots, so leader 0 uses
                 // slot 2 and leader 1 uses slot 3.
@@ -117,7 +117,7 @@ public class Battlefield : DCBase
             else
             {
                 // In stack
-                if(chessman.camp == DCPlayer.Camp.Player)
+                if(chessman.camp == DCPlayer.Camp.Hero)
                 {
                     return localPositionByStack(gm.hero.hand.IndexOf(chessman));
                 }

@@ -82,7 +82,7 @@ public class BuildCastles : ChessmanComponent, IDidEnterBattlefield {
 				gm.bf.castleController.tryAddCastle(castle, _chessman.point);
 				
 				
-			} else if (castle.getStyle() == GamePlayCastle.Style.Empty) {
+			} else if (castle.getStyle() == GamePlayCastle.Style.None) {
 				
 				yield return StartCoroutine(performAnimation(gm));
 				

@@ -23,7 +23,7 @@ public class CanSummonByTag : Condition, ICanSummon
         DCLocalization loc = DCLocalization.instance;
         string format = loc.Get("tag_format");
         string tag = string.Format(format, loc.Get(tagName));
-        if (_componentContainer.camp == DCPlayer.Camp.Player)
+        if (_componentContainer.camp == DCPlayer.Camp.Hero)
         {
             return loc.Get("battleinfo_can_summon_by_tag_player").Replace("{tag}", tag);
         }

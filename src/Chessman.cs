@@ -660,7 +660,7 @@ public class Chessman : DCBase, IAddonSender, IChessmanLayout, IComponentContain
 		return new Vector3(x, y);
 	}
 	
-	public string attackAnimationName(Vector3 offset)
+	public string attackAnimationName(Vector3 offset = default(Vector3))
 	{
 		// Keys are exact Vector3 values, so offsets must come from offsetPointToOffsetVector or
 		// _getUnderAttackOffset to match.
@@ -965,7 +965,7 @@ public class Chessman : DCBase, IAddonSender, IChessmanLayout, IComponentContain
 		for(var i = targetList.Count - 1; i >= 0; i--)
 		{
 			var chessman = targetList[i];
-			switch(chessman.cm.wouldBeTarget())
+			switch((Condition.WouldBeTarget)chessman.cm.wouldBeTarget())
 			{
 				case Condition.WouldBeTarget.HighPriority:
 					highPriorityTarget.Add(chessman);
@@ -1513,7 +1513,7 @@ public class Chessman : DCBase, IAddonSender, IChessmanLayout, IComponentContain
 	 * implement IComponentContainer
 	 ***********************/
 	
-	public ChessmanComponent addComponent(ChessmanComponentData data, IAddonSender sender)
+	public ChessmanComponent addComponent(ChessmanComponentData data, IAddonSender sender = null)
 	{
 		// Fills in the bucket for a component type the first time one is added.
 		if(!_componentDictionary.ContainsKey(data.type) || _componentDictionary[data.type] == null)

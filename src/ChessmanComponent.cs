@@ -22,7 +22,11 @@ public class ChessmanComponent : DCBase, IAddon, IGPEventHandler
 		DidEnterGraveyard	= 13,
 		LeaveBattlefield	= 14,
 		
-		Aura				= 15
+		Aura				= 15,
+
+		// Types no event raises: a component of these is not switched on by battle.
+		Ability				= 16,
+		None				= 17
 	}
 	
 	/// <summary>

@@ -111,7 +111,7 @@ public class CombatSprint : ChessmanComponent, IBattleStart
         // to its target and never on it.
         Vector3 endPoint = findSprintTargetPoint(gm, c.point, direction, out hitC);
 		// A target immune to battle skills still stops the charge but takes no stun or damage.
-		if (hitC != null && hitC.cm.getCapabilityFilterLevel() == UnitController.CapabilityFilterLevel.ImmuneBattleSkill)
+		if (hitC != null && hitC.cm.getCapabilityFilterLevel() == (int)UnitController.CapabilityFilterLevel.All)
 			hitC = null;
         c.attackingDepth();
 

@@ -26,6 +26,16 @@ public class Condition : DCScriptBase,IAddon {
 		CanDoAction,
 		CanSummon
 	}
+
+	/// <summary>
+	/// What IModifyCombatTarget.wouldBeTarget answers: left out of the targets, as usual, or
+	/// targeted first.
+	/// </summary>
+	public enum WouldBeTarget{
+		Remove = -1,
+		Normal = 0,
+		HighPriority = 1
+	}
 	
 	/// <summary>
 	/// Maps each capability interface to its Category, one entry per non-UNDEFINED category.

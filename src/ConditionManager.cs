@@ -196,7 +196,7 @@ public class ConditionManager : DCScriptBase
     /// Creates the condition from the class named by data.name, files it, then merges its category
     /// before initialising it, so merging sees it uninitialised.
     /// </summary>
-    public Condition addCondition(ConditionData data, IAddonSender sender)
+    public Condition addCondition(ConditionData data, IAddonSender sender = null)
     {
         Condition cond = (ScriptableObject.CreateInstance(data.name) as Condition);
         if (cond == null)

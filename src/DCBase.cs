@@ -27,7 +27,7 @@ public class DCBase : MonoBehaviour {
 		this.removeTweener(gameObject, false);
 	}
 
-	public void removeTweener(GameObject o, bool recursively) {
+	public void removeTweener(GameObject o, bool recursively = false) {
 		UITweener[] tweeners;
 
 		if (recursively) {

@@ -64,13 +64,14 @@ public static class DCExtension
         }
     }
 
-    public static void placeIn(this GameObject obj, Transform parent, Vector3 localPosition)
+    public static GameObject placeIn(this GameObject obj, Transform parent, Vector3 localPosition = default(Vector3))
     {
         // The scale is reset after reparenting, because pooled objects may carry the scale of
         // their last parent.
         obj.transform.parent = parent;
         obj.transform.localScale = Vector3.one;
         obj.transform.localPosition = localPosition;
+        return obj;
     }
 
     /// <summary>

@@ -293,7 +293,7 @@ public class DCPlayer : DCBase {
         drawFullChessman(gm, done);
     }
 
-    public void drawFullChessman(GamePlayManager gm, Action done)
+    public void drawFullChessman(GamePlayManager gm, Action done = null)
     {
         const float animDuration = 0.5f;
         const float animDelat = 0.1f;

@@ -102,7 +102,7 @@ public class Defenders : Condition, IDisableCombat
         if (gm.bf.castleController.tryGetCastle(point, out castle))
         {
             // A castle whose style is None does not count as fortified.
-            if (castle.getStyle() != GamePlayCastle.CastleStyle.None)
+            if (castle.getStyle() != GamePlayCastle.Style.None)
             {
                 return true;
             }

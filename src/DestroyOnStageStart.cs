@@ -35,7 +35,7 @@ public class DestroyOnStageStart : ChessmanComponent, IStageStart
     {
         if (lifeTurn <= 1)
         {
-            if (camp == DCPlayer.Camp.Player)
+            if (camp == DCPlayer.Camp.Hero)
             {
                 return DCLocalization.instance.Get("enchantment_destroy_stage_start_player");
             }
@@ -46,7 +46,7 @@ public class DestroyOnStageStart : ChessmanComponent, IStageStart
         // The expiry turn shown is the current turn plus the remaining count, for example turn 3
         // with a count of 2 shows 5.
         string turn = (currentTurn + lifeTurn).ToString();
-        if (camp == DCPlayer.Camp.Player)
+        if (camp == DCPlayer.Camp.Hero)
         {
             return DCLocalization.instance.Get("enchantment_destroy_turn_player").Replace("{turn}", turn);
         }

@@ -53,7 +53,7 @@ public class DungeonData : JsonData<DungeonData> {
 		public	string		chessId  ;
 		public	bool		got      ;
 		/// <summary>
-		/// Shown state of a chest: "not_showed", "drop_animation" or "showed".
+		/// Shown state of a chest: "not_showed", "drop_animation", "showed" or "destroyed".
 		/// </summary>
 		public	string		state    = "not_showed";	//"drop_animation" or "showed"   
 		/// <summary>

@@ -15,7 +15,7 @@ public class EnchantmentDamage : ChessmanComponent, IBattleEnd {
 	}
 
 	public override string getBattleDescription() {
-		if (this._componentContainer.camp == DCPlayer.Camp.Player) {
+		if (this._componentContainer.camp == DCPlayer.Camp.Hero) {
 			return DCLocalization.instance.Get("battleinfo_enchantment_damage_player").Replace("{num}", this.power.ToString());
 		} else if (this._componentContainer.camp == DCPlayer.Camp.Dungeon) {
 			return DCLocalization.instance.Get("battleinfo_enchantment_damage_enemy").Replace("{num}", this.power.ToString());

@@ -74,7 +74,7 @@ public class EnchantmentReinforcement : ChessmanComponent, IBattleEnd
         // A negative count selects the text without a number, matching the unlimited case.
         if (summonTime < 0)
         {
-            if (_componentContainer.camp == DCPlayer.Camp.Player)
+            if (_componentContainer.camp == DCPlayer.Camp.Hero)
             {
                 return DCLocalization.instance.Get("battleinfo_enchantment_reinforcement_player");
             }
@@ -86,7 +86,7 @@ public class EnchantmentReinforcement : ChessmanComponent, IBattleEnd
         }
         else
         {
-            if (_componentContainer.camp == DCPlayer.Camp.Player)
+            if (_componentContainer.camp == DCPlayer.Camp.Hero)
             {
                 return DCLocalization.instance.Get("battleinfo_enchantment_reinforcement_player_num").Replace("{num}", summonTime.ToString());
             }

@@ -33,7 +33,7 @@ public class EnchantmentSP : ChessmanComponent, IBattleEnd
     public override string getBattleDescription()
     {
         DCLocalization loc = DCLocalization.instance;
-        if (targetCamp == DCPlayer.Camp.Player)
+        if (targetCamp == DCPlayer.Camp.Hero)
         {
             return loc.Get("battleinfo_enchantment_sp_player").Replace("{num}", sp.ToString());
         }
@@ -64,7 +64,7 @@ public class EnchantmentSP : ChessmanComponent, IBattleEnd
             if (c.hp > 0 && targetCamp == c.camp)
             {
                 Vector3 position = gm.bf.pointToLocalPosition(_componentContainer.point);
-                if (targetCamp == DCPlayer.Camp.Player)
+                if (targetCamp == DCPlayer.Camp.Hero)
                 {
                     yield return StartCoroutine(playerFlow(gm, position));
                 }

@@ -35,10 +35,10 @@ public class FindCastleStrategy : FooStrategy {
 
 		GamePlayCastle castle;
 		for(int i = points.Count - 1; i >= 0; i--) {
-			// Keeps only castle points that are not already the side's own.
+			// Keeps only points with a castle; a None style is a plain cell.
 			if(!gm.bf.castleController.tryGetCastle(points[i], out castle)) {
 				points.RemoveAt(i);
-			} else if(castle.getStyle() == GameData.CastleStyle.Mine) {
+			} else if(castle.getStyle() == GamePlayCastle.Style.None) {
 				points.RemoveAt(i);
 			}
 		}

@@ -45,7 +45,7 @@ public class Fortification : ChessmanComponent, IOnLeaderSkill {
 			
 			GamePlayManager gm = GamePlayManager.instance;
 			GamePlayCastle castle = null;
-			if( gm.bf.castleController.tryGetCastle( _chessman.point, out castle ) && castle.getStyle() != GamePlayCastle.Style.Normal ) {
+			if( gm.bf.castleController.tryGetCastle( _chessman.point, out castle ) && castle.getStyle() != GamePlayCastle.Style.None ) {
 				return true;
 			}
 		}

@@ -84,7 +84,7 @@ public class GPHeroIdleState : FSMState<GamePlayManager>
         for (int i = 0; i != castles.Count; i++)
         {
             var c = castles[i];
-            if (c.getStyle() != GamePlayCastle.Style.normal)
+            if (c.getStyle() != GamePlayCastle.Style.None)
             {
                 castle = c;
                 return true;

@@ -151,7 +151,7 @@ public class GamePlayUIController : DCBase
     }
 
     public float handChessmanPlayDuration(float distance, DCPlayer.Camp camp) {
-        if (camp == DCPlayer.Camp.Player) {
+        if (camp == DCPlayer.Camp.Hero) {
             // The duration scales with distance but is clamped. The player moves at 600 units/s
             // within 0.7–1.4s, the enemy faster at 800 units/s within 0.5–1.2s. Example: 420 units
             // is 0.7s for the player and 0.525s for the enemy.
@@ -477,7 +477,7 @@ public class GamePlayUIController : DCBase
     
             // Inactive castles add no text. The blank-line separator is added only when
             // enchantment text follows.
-            if (castle != null && castle.getStyle() != GamePlayCastle.Style.Inactive) {
+            if (castle != null && castle.getStyle() != GamePlayCastle.Style.None) {
                 text += castle.getInfo();
                 if (enchantment != null) {
                     text += "\n\n";
@@ -507,7 +507,7 @@ public class GamePlayUIController : DCBase
         GamePlayManager gm = GamePlayManager.instance;
         Vector3 endPosition = gm.bf.pointToLocalPosition(point, 0f);
 
-        if (castle.getStyle() != GamePlayCastle.Style.Inactive) {
+        if (castle.getStyle() != GamePlayCastle.Style.None) {
             castle.movingDepth();
             TweenSet tSet = fallObject(castle.gameObject, endPosition);
             // The coroutine polls a flag set by the tween finish, so callers resume only after
@@ -547,7 +547,7 @@ public class GamePlayUIController : DCBase
         float hpWidth = gm.hero.hpBar.backgroundWidget.width;
         UISlider hpBar;
         float x;
-        if (data.targetCamp == DCPlayer.Camp.Player) {
+        if (data.targetCamp == DCPlayer.Camp.Hero) {
             hpBar = gm.hero.hpBar;
             // The target is the current fill edge of the bar. The player bar fills from the right
             // and the enemy bar from the left, which is why the signs are mirrored. Both use the

@@ -57,7 +57,7 @@ public class GoblinSavior : UnitEnterListener {
 		if(_chessman.isEnemy(target)){
 			return false;
 		}
-		if(target.cm.getCapabilityFilterLevel() > UnitController.CapabilityFilterLevel.ImmuneLeaderSkill){
+		if(target.cm.getCapabilityFilterLevel() > (int)UnitController.CapabilityFilterLevel.ImmuneLeaderSkill){
 			return false;
 		}
 		if(!target.hasTag("tag_goblin")){

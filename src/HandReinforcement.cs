@@ -36,7 +36,7 @@ public class HandReinforcement : ChessmanComponent, IDidEnterBattlefield {
 	public override bool shouldExecuteEvent(GPEvent e){
 		Chessman target = e.sender as Chessman;
 		GamePlayManager gm = GamePlayManager.instance;
-		if(target == _chessman && _chessman.hp > 0f && _chessman.camp == Chessman.Camp.Player){
+		if(target == _chessman && _chessman.hp > 0f && _chessman.camp == DCPlayer.Camp.Hero){
 			int draw = 0;
 			if(gm.hero.hand != null && gm.hero.hand.Count > 0){
 				for(int i = 0; i < gm.hero.hand.Count; ++i){

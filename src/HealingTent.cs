@@ -76,7 +76,7 @@ public class HealingTent : ChessmanComponent, IBattleStart
 
                 GamePlayCastle castle;
                 // A castle with style NONE counts as no castle and gives the lower heal.
-                if (gm.bf.castleController.tryGetCastle(_chessman.point, out castle) && castle.getStyle() != GameDataManager.GameDecorationType.NONE)
+                if (gm.bf.castleController.tryGetCastle(_chessman.point, out castle) && castle.getStyle() != GamePlayCastle.Style.None)
                 {
                     yield return StartCoroutine(heal(gm, nearAllyList, amountWithCastle));
                 }

@@ -47,7 +47,7 @@ public class Heritage : SelfDieListener {
 		fx.placeIn(gm.bf.effectFolder, gm.bf.pointToLocalPosition(this._chessman.point));
 		yield return new WaitForSeconds(1f);
 		// gain SP
-		if(_chessman.camp == DCPlayer.Camp.BLUE) {
+		if(_chessman.camp == DCPlayer.Camp.Hero) {
 			if(gm.hero.leader != null && gm.hero.leader.Count > 0) {
 				for(int i = 0; i < gm.hero.leader.Count; i++) {
 					GamePlayNumber number = gm.prefabCenter.getNextNumber(GamePlayNumber.Style.SP);

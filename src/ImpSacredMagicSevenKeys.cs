@@ -184,7 +184,7 @@ public class ImpSacredMagicSevenKeys : ComponentImplement
 		Vector3 selfPosition = gm.bf.getLocalPositionByChessman(_chessman);
 
 		// If this is a hero and the target is in the other side
-		if (_chessman.camp==DCPlayer.Camp.self
+		if (_chessman.camp==DCPlayer.Camp.Hero
 		 && 1 == gm.hero.leader.IndexOf(_chessman)
 		 && targetPosition.x >= 510)
 		{

@@ -51,7 +51,7 @@ public class JusticeThunder : ChessmanComponent, IDidEnterBattlefield {
 		Chessman c = e.sender as Chessman;
 		GamePlayManager gm = GamePlayManager.instance;
 		if (c == _chessman && _chessman.hp > 0) {
-			if (_chessman.camp == Player.Type.Hero) {
+			if (_chessman.camp == DCPlayer.Camp.Hero) {
 				yield return StartCoroutine(performReduceHeroSp(gm));
 			} else {
 				yield return StartCoroutine(performReduceDungeonSp(gm));
@@ -62,7 +62,7 @@ public class JusticeThunder : ChessmanComponent, IDidEnterBattlefield {
 
 			// With no targets the screen still shakes once, so the cast is visible.
 			if (enemies == null || enemies.Count == 0) {
-				yield return gm.StartCoroutine(gm.uiController.shakeScreen());
+				yield return gm.StartCoroutine(gm.uiController.shakeScreen(1.5f));
 			} else {
 				float timeForLast = 1f;
 				float delay = 0.5f;

@@ -35,7 +35,7 @@ public class MeekBless : UnitEnterListener {
 			return false;
 		}
 		// still search / immunnce leader skill
-		if (target.cm.getCapabilityFilterLevel() > UnitController.CapabilityFilterLevel.ImmuneLeaderSkill) {
+		if (target.cm.getCapabilityFilterLevel() > (int)UnitController.CapabilityFilterLevel.ImmuneLeaderSkill) {
 			return false;
 		}
 		// power bigger

@@ -28,12 +28,12 @@ public class NetherSwap : ChessmanComponent, IDidEnterBattlefield
 
     protected override void _activate()
     {
-        GamePlayManager.instance.eventCenter.register<IDidEnterBattlefield>(ChessmanComponent.Type.DidEnterBattlefield, this);
+        GamePlayManager.instance.eventCenter.register(ChessmanComponent.Type.DidEnterBattlefield, this);
     }
 
     protected override void _deactivate()
     {
-        GamePlayManager.instance.eventCenter.unregister<IDidEnterBattlefield>(ChessmanComponent.Type.DidEnterBattlefield, this);
+        GamePlayManager.instance.eventCenter.unregister(ChessmanComponent.Type.DidEnterBattlefield, this);
     }
 
     public override bool shouldExecuteEvent(GPEvent e)

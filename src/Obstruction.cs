@@ -6,7 +6,7 @@ public class Obstruction : Condition, ICanSummon
     #region override
     public override string getBattleDescription()
     {
-        if (_componentContainer.camp == DCPlayer.Camp.Player)
+        if (_componentContainer.camp == DCPlayer.Camp.Hero)
         {
             return DCLocalization.instance.Get("battleinfo_obstruction_player");
         }

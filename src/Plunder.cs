@@ -40,13 +40,13 @@ public class Plunder : ChessmanComponent, IDidEnterBattlefield
     protected override void _activate()
     {
         GamePlayManager gm = GamePlayManager.instance;
-        gm.eventCenter.register<IDidEnterBattlefield>(ChessmanComponent.Type.DidEnterBattlefield, this);
+        gm.eventCenter.register(ChessmanComponent.Type.DidEnterBattlefield, this);
     }
 
     protected override void _deactivate()
     {
         GamePlayManager gm = GamePlayManager.instance;
-        gm.eventCenter.unregister<IDidEnterBattlefield>(ChessmanComponent.Type.DidEnterBattlefield, this);
+        gm.eventCenter.unregister(ChessmanComponent.Type.DidEnterBattlefield, this);
     }
 
     private IEnumerator plunderAllChests(Chessman robber)
@@ -57,9 +57,9 @@ public class Plunder : ChessmanComponent, IDidEnterBattlefield
 
         if (chestDataList != null)
         {
-            // For the Left camp all chests first fly to the robber, then each runs the hero pickup
+            // For the hero camp all chests first fly to the robber, then each runs the hero pickup
             // flow; other camps move and resolve one chest at a time.
-            if (robber.camp == DCPlayer.Camp.Left)
+            if (robber.camp == DCPlayer.Camp.Hero)
             {
                 for (int i = 0; i < chestDataList.Count; i++)
                 {
@@ -69,7 +69,7 @@ public class Plunder : ChessmanComponent, IDidEnterBattlefield
 
             for (int i = 0; i < chestDataList.Count; i++)
             {
-                if (robber.camp == DCPlayer.Camp.Left)
+                if (robber.camp == DCPlayer.Camp.Hero)
                 {
                     // Each step is awaited, so chests are handled strictly one after another at
                     // 0.25s per move.

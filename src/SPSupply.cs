@@ -53,12 +53,12 @@ public class SPSupply : ChessmanComponent, ISpecialTipAddon, IDidEnterBattlefiel
 
     protected override void _activate()
     {
-        GamePlayManager.instance.eventCenter.register<IDidEnterBattlefield>(ChessmanComponent.Type.DidEnterBattlefield, this);
+        GamePlayManager.instance.eventCenter.register(ChessmanComponent.Type.DidEnterBattlefield, this);
     }
 
     protected override void _deactivate()
     {
-        GamePlayManager.instance.eventCenter.unregister<IDidEnterBattlefield>(ChessmanComponent.Type.DidEnterBattlefield, this);
+        GamePlayManager.instance.eventCenter.unregister(ChessmanComponent.Type.DidEnterBattlefield, this);
     }
 
     public List<UnityEngine.Vector3> getTipPoints(UnityEngine.Vector3 fromPoint, List<UnityEngine.Vector3> masks)
@@ -86,8 +86,8 @@ public class SPSupply : ChessmanComponent, ISpecialTipAddon, IDidEnterBattlefiel
         yield return new UnityEngine.WaitForSeconds(0.75f);
 
 
-        // Only the Left camp gives sp; others play the animation with no gain.
-        if (_chessman.camp == DCPlayer.Camp.Left && gm.hero.leader != null && gm.hero.leader.Count > 0)
+        // Only the hero camp gives sp; others play the animation with no gain.
+        if (_chessman.camp == DCPlayer.Camp.Hero && gm.hero.leader != null && gm.hero.leader.Count > 0)
         {
             int randomIndex = UnityEngine.Random.Range(0, gm.hero.leader.Count);
             Chessman target = gm.hero.leader[randomIndex];

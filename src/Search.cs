@@ -40,13 +40,13 @@ public class Search : ChessmanComponent, IDidEnterBattlefield
     protected override void _activate()
     {
         GamePlayManager gm = GamePlayManager.instance;
-        gm.eventCenter.register<IDidEnterBattlefield>(ChessmanComponent.Type.DidEnterBattlefield, this);
+        gm.eventCenter.register(ChessmanComponent.Type.DidEnterBattlefield, this);
     }
 
     protected override void _deactivate()
     {
         GamePlayManager gm = GamePlayManager.instance;
-        gm.eventCenter.unregister<IDidEnterBattlefield>(ChessmanComponent.Type.DidEnterBattlefield, this);
+        gm.eventCenter.unregister(ChessmanComponent.Type.DidEnterBattlefield, this);
     }
 
     private IEnumerator removeStealth()

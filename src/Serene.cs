@@ -51,10 +51,10 @@ public class Serene : ChessmanComponent, IBattleEnd {
 		fx.placeIn(gm.bf.effectFolder, this._chessman.transform.localPosition);
 		yield return new UnityEngine.WaitForSeconds(1f);
 
-		Hero.CampType campType = this._chessman.camp;
-		// Leaders belong to gm.hero, so only the Ally camp feeds them. An empty or null leader
+		DCPlayer.Camp campType = this._chessman.camp;
+		// Leaders belong to gm.hero, so only the hero camp feeds them. An empty or null leader
 		// list gives nothing.
-		if ((campType == Hero.CampType.Ally) && (gm.hero.leader != null) && (gm.hero.leader.Count > 0)) {
+		if ((campType == DCPlayer.Camp.Hero) && (gm.hero.leader != null) && (gm.hero.leader.Count > 0)) {
 			for (int i = 0; i < gm.hero.leader.Count; i++) {
 				GamePlayNumber number = gm.prefabCenter.getNextNumber(GamePlayNumber.Style.SP);
 				number.transform.localPosition = gm.bf.getLocalPositionByChessman(gm.hero.leader[i]);

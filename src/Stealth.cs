@@ -44,15 +44,15 @@ public class Stealth : Condition, IModifyCombatTarget, IGPEventHandler
     }
 
     /// <summary>
-    /// 0 means this unit is not targeted; -1 leaves the choice to other conditions.
+    /// -1 (Remove) keeps the unit out of the targets until it attacks; 0 leaves it a usual target.
     /// </summary>
     public int wouldBeTarget()
     {
         if (gotMe)
         {
-            return 0; //　ターゲットにならなかった。
+            return 0;
         }
-        return -1; //　この状態異常は関係ない。
+        return -1;
     }
 
     public bool shouldExecuteEvent(GPEvent e)

@@ -42,7 +42,7 @@ public class UEHHandChessman : IUIEventHandler {
 	public virtual void onDrag(GameObject o, Vector2 delta) {
 		// Swipe counts when total horizontal travel exceeds 150 and vertical stays under 128; the
 		// dialog call runs on every drag event that meets this.
-		if(_chessman.type == Chessman.Type.Hero && 
+		if(_chessman.camp == DCPlayer.Camp.Hero && 
 			Mathf.Abs(UICamera.currentTouch.totalDelta.x) > acceptSwipeDelta && 
 			Mathf.Abs(UICamera.currentTouch.totalDelta.y) < acceptSwiptYRange) {
 

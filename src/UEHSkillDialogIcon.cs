@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Skill icon in the dialog: only Activatable skills start a step; other types play the alert
+/// Skill icon in the dialog: only Proactive skills start a step; other types play the alert
 /// sound.
 /// </summary>
 public class UEHSkillDialogIcon : DCScriptBase, IUIEventHandler {
@@ -14,7 +14,7 @@ public class UEHSkillDialogIcon : DCScriptBase, IUIEventHandler {
 
 	public virtual void onClick(GameObject o) {
 		var gm = GamePlayManager.instance;
-		if(_skillType == SkillIcon.SkillType.Activatable) {
+		if(_skillType == SkillIcon.SkillType.Proactive) {
 			_step.init(_action);
 			gm.stepController.beginStep(_step);
 		} else {

@@ -221,7 +221,7 @@ public class UnitController : DCBase {
 
 
   // 得到 list of alive Chessman
-  public List<Chessman> getChessmanList(CapabilityFilterLevel filterLevel) {
+  public List<Chessman> getChessmanList(CapabilityFilterLevel filterLevel = CapabilityFilterLevel.Regular) {
     List<Chessman> retList = new List<Chessman>( _unitDictionary.Values);
 
 
@@ -242,7 +242,7 @@ public class UnitController : DCBase {
   }
 
   // 得到 list of alive Chessman
-  public List<Chessman> getChessmanList(DCPlayer.Camp camp, CapabilityFilterLevel filterLevel) {
+  public List<Chessman> getChessmanList(DCPlayer.Camp camp, CapabilityFilterLevel filterLevel = CapabilityFilterLevel.Regular) {
     List<Chessman> retList = getChessmanList(filterLevel);
 
     // The camp filter is applied after the capability filter.
@@ -263,7 +263,7 @@ public class UnitController : DCBase {
   }
 
   // 得到 list of alives Chessman which in battle.
-  public List<Chessman> getNearChessman(Vector3 point, CapabilityFilterLevel filterLevel) {
+  public List<Chessman> getNearChessman(Vector3 point, CapabilityFilterLevel filterLevel = CapabilityFilterLevel.Regular) {
     // The eight neighbouring cells; the centre cell is excluded. Cells off the board are never
     // keys, so they are skipped.
     Vector3[] deltaPoints = new Vector3[]
@@ -300,7 +300,7 @@ public class UnitController : DCBase {
     return getNearAllies(targetCamp, point, filterLevel);
   }
 
-  public List<Chessman> getNearAllies(DCPlayer.Camp camp, Vector3 point, CapabilityFilterLevel filterLevel) {
+  public List<Chessman> getNearAllies(DCPlayer.Camp camp, Vector3 point, CapabilityFilterLevel filterLevel = CapabilityFilterLevel.Regular) {
     Vector3[] deltaPoints = new Vector3[]
     {
       new Vector3(-1, -1), new Vector3( 0, -1), new Vector3( 1, -1),
@@ -396,7 +396,7 @@ public class UnitController : DCBase {
     return targets;
   }
 
-  public List<Vector3> getChessmanPoints(CapabilityFilterLevel filterLevel) {
+  public List<Vector3> getChessmanPoints(CapabilityFilterLevel filterLevel = CapabilityFilterLevel.Regular) {
     List<Vector3> pList = new List<Vector3>(_unitDictionary.Count);
 
     int levelInt = (int)filterLevel;

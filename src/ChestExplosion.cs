@@ -1,0 +1,5 @@
+/// <summary>
+/// The explosion shown where the dungeon destroys a chest.
+/// </summary>
+public class ChestExplosion : DCBase {
+}

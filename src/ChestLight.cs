@@ -1,0 +1,5 @@
+/// <summary>
+/// The light shown where the hero takes a chest.
+/// </summary>
+public class ChestLight : DCBase {
+}
