@@ -23,5 +23,11 @@ public class AssetBundleData : JsonData<AssetBundleData>
         public string uncompressHash;
 
 		public int uncompressSize;
+
+        public string compressUrl;
+
+        public string compressHash;
+
+        public bool isAssetBundle;
     }
 }

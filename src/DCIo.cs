@@ -1,4 +1,6 @@
 using UnityEngine;
+using System.IO;
+using System.IO.Compression;
 using System.Security.Cryptography;
 using Quaritix;
 
@@ -93,6 +95,39 @@ public class DCIo
     public bool writeByte( string filepath, byte[] bytes, bool encode )
     {
         return implement.writeByte( this, filepath, bytes, encode );
+    }
+
+
+    /// <summary>
+    /// Writes a downloaded file as it is, at filepath under the data folder; says whether it
+    /// could.
+    /// </summary>
+    public bool writePersistentData( string filepath, byte[] bytes )
+    {
+        return implement.writeByte( this, filepath, bytes, false );
+    }
+
+
+    /// <summary>
+    /// Reads a downloaded file that is not an asset bundle: GZip data, decompressed. Null when the
+    /// bytes are not GZip data.
+    /// </summary>
+    public DCReader getInnerCompressedAsset( byte[] bytes )
+    {
+        MemoryStream output = new MemoryStream();
+        try
+        {
+            using( GZipStream gzip = new GZipStream( new MemoryStream( bytes ), CompressionMode.Decompress ) )
+            {
+                gzip.CopyTo( output );
+            }
+        }
+        catch( InvalidDataException )
+        {
+            return null;
+        }
+        output.Position = 0;
+        return new DCReader( output );
     }
 
 

@@ -131,13 +131,13 @@ public class DownloadPostman {
         DCWriter dataIo;
         DCReader masterReader;
 #if UNITY_EDITOR || DEBUG
-        Debug.Log ("info.bundles: " + info.bundles.Count);
+        Debug.Log ("info.dictionary: " + info.dictionary.Count);
 #endif
-        int totalFiles = info.bundles.Count;
+        int totalFiles = info.dictionary.Count;
         int currentFile = 0;
         yield return null;
 
-        Dictionary<String, AssetBundleData.BundleInfo>.Enumerator bundleIter = info.bundles.GetEnumerator ();
+        Dictionary<String, AssetBundleData.BundleInfo>.Enumerator bundleIter = info.dictionary.GetEnumerator ();
         while (bundleIter.MoveNext ()) {
             KeyValuePair<String, AssetBundleData.BundleInfo> bundlePair = bundleIter.Current;
 
