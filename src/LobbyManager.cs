@@ -346,7 +346,7 @@ public class LobbyManager : DCBase {
         DCIo.instance.writePersistentData ("d_2", battlefieldData);
     }
 
-    public float showTitleBar (string titleText, LobbyTitleBar.Size size, EventDelegate.Callback callback) {
+    public float showTitleBar (string titleText, LobbyTitleBar.Size size, EventDelegate.Callback callback = null) {
         return topFrame.titleBar.show (titleText, size, callback);
     }
 
@@ -437,7 +437,7 @@ public class LobbyManager : DCBase {
         yield return null;
     }
 
-    public void handleError (ServerConnection.ErrorCode errorCode, string code, string errorMessage, EventDelegate.Callback onRetry, EventDelegate.Callback onCancel) {
+    public void handleError (ServerConnection.ErrorCode errorCode, string code, string errorMessage, EventDelegate.Callback onRetry, EventDelegate.Callback onCancel = null) {
         dialogController.showErrorMessage (errorCode, code, errorMessage, onRetry, onCancel);
     }
 

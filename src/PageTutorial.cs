@@ -279,7 +279,7 @@ public class PageTutorial : LobbyPage {
 		var obj = Instantiate(ResourceLoader.instance.getPrefab("Prefab/tutorial 3")) as GameObject;
 		obj.transform.parent = lm.transform.parent;
 		obj.transform.localScale = Vector3.one;
-		param.Add("adapter", obj.GetComponent<DCTutorial3>() as PageTeamEditAdapter);
+		param.Add("adapter", obj.GetComponent<DCTutorial3>() as ITeamEditAdapter);
 
 		lm.changePage(lm.getPage("team edit"), param);
 	}
@@ -297,7 +297,7 @@ public class PageTutorial : LobbyPage {
 		var obj = Instantiate(ResourceLoader.instance.getPrefab("Prefab/tutorial 4")) as GameObject;
 		obj.transform.parent = lm.transform.parent;
 		obj.transform.localScale = Vector3.one;
-		param.Add("adapter", obj.GetComponent<DCTutorial4>() as PokeAdapter);
+		param.Add("adapter", obj.GetComponent<DCTutorial4>() as IPokeAdapter);
 
 		lm.changePage(lm.getPage("poke"), param);
 	}
@@ -310,7 +310,7 @@ public class PageTutorial : LobbyPage {
 		var obj = Instantiate(ResourceLoader.instance.getPrefab("Prefab/tutorial 5")) as GameObject;
 		obj.transform.parent = lm.transform.parent;
 		obj.transform.localScale = Vector3.one;
-		param.Add("adapter", obj.GetComponent<DCTutorial5>() as SmeltAdapter);
+		param.Add("adapter", obj.GetComponent<DCTutorial5>() as ISmeltAdapter);
 
 		lm.changePage(lm.getPage("smelt"), param);
 	}
