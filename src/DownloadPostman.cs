@@ -69,7 +69,13 @@ public class DownloadPostman {
     }
     #region Asset Bundles
 
+    /// <summary>
+    /// Without a check this run, the copy kept on the device is read.
+    /// </summary>
     public AssetBundleData getAssetBundleInfo () {
+        if (this._bundleInfo == null && DCIo.instance.readPersistentString ("d_7") != null) {
+            this._bundleInfo = JsonData<AssetBundleData>.convertFromJson (DCIo.instance.readPersistentString ("d_7"));
+        }
         return this._bundleInfo;
     }
 
@@ -371,9 +377,13 @@ public class DownloadPostman {
     }
 
     /// <summary>
-    /// List all enchantment infos. Remember to call checkEnchantmentVersion first
+    /// List all enchantment infos. Without a checkEnchantmentVersion this run, the copy kept on the
+    /// device is read.
     /// </summary>
     public Dictionary<string, EnchantmentData> getEnchantmentData () {
+        if (this._enchantmentVersionData == null && DCIo.instance.readPersistentString ("d_8") != null) {
+            this._enchantmentVersionData = JsonData<EnchantmentVersionData>.convertFromJson (decrypt (DCIo.instance.readPersistentString ("d_8")));
+        }
         if (this._enchantmentVersionData != null) {
             return this._enchantmentVersionData.dictionary;
         }

@@ -61,7 +61,7 @@ namespace UnityEngine
 					return touch(string.Join(" ", parts.Take(parts.Length - 2)), output, 0f, delta);
 				case "type":
 					int space = rest.IndexOf(' ');
-					GameObject field = GameObject.Find(space < 0 ? rest : rest.Substring(0, space));
+					GameObject field = Find(space < 0 ? rest : rest.Substring(0, space));
 					UIInput input = field != null ? field.GetComponent<UIInput>() : null;
 					if (input == null) { output.WriteLine("no input field at " + rest); return true; }
 					input.value = space < 0 ? "" : rest.Substring(space + 1);
@@ -75,7 +75,7 @@ namespace UnityEngine
 
 		static bool touch(string path, TextWriter output, float hold, Vector2 delta)
 		{
-			GameObject go = GameObject.Find(path);
+			GameObject go = Find(path);
 			if (go == null) output.WriteLine("no object at " + path);
 			else if (UICamera.Hit(go) != go) output.WriteLine("nothing to touch at " + path);
 			UICamera.TouchDown(go);
@@ -95,29 +95,79 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>The active objects, indented by depth: name, * when it takes touches, label text and sprite name.</summary>
+		/// <summary>
+		/// The active objects that show something, indented by depth: the name (with #2, #3 for a
+		/// second and third of the same name), * and the place for one that takes touches, a
+		/// label's text, a sprite's name, an input's value and a toggle's state.
+		/// </summary>
 		public static string Screenshot()
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.AppendLine("== screen at " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + "s");
-			foreach (GameObject root in Engine.Roots) if (root.activeSelf) describe(root.transform, 0, sb);
+			foreach (GameObject root in Engine.Roots) if (root.activeSelf) sb.Append(describe(root.transform, root.name, 0));
 			return sb.ToString();
 		}
 
-		static void describe(Transform t, int depth, StringBuilder sb)
+		static string describe(Transform t, string name, int depth)
 		{
+			StringBuilder children = new StringBuilder();
+			foreach (Transform child in t)
+				if (child.gameObject.activeSelf) children.Append(describe(child, nameOf(child), depth + 1));
 			GameObject go = t.gameObject;
-			sb.Append(new string(' ', depth * 2)).Append(go.name);
+			StringBuilder own = new StringBuilder();
 			Collider col = go.GetComponent<Collider>();
-			if (col != null && col.enabled) sb.Append(" *");
+			if (col != null && col.enabled)
+				own.Append(" * @").Append(((int)t.localPosition.x).ToString(CultureInfo.InvariantCulture)).Append(',').Append(((int)t.localPosition.y).ToString(CultureInfo.InvariantCulture));
 			UILabel label = go.GetComponent<UILabel>();
-			if (label != null && label.enabled) sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+			if (label != null && label.enabled && !string.IsNullOrEmpty(label.text)) own.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
 			UISprite sprite = go.GetComponent<UISprite>();
-			if (sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" [").Append(sprite.spriteName).Append(']');
+			if (sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName)) own.Append(" [").Append(sprite.spriteName).Append(']');
 			UIInput input = go.GetComponent<UIInput>();
-			if (input != null) sb.Append(" input:\"").Append(input.value).Append('"');
-			sb.AppendLine();
-			foreach (Transform child in t) if (child.gameObject.activeSelf) describe(child, depth + 1, sb);
+			if (input != null) own.Append(" input:\"").Append(input.value).Append('"');
+			UIToggle toggle = go.GetComponent<UIToggle>();
+			if (toggle != null) own.Append(toggle.value ? " (on)" : " (off)");
+			if (own.Length == 0 && children.Length == 0) return "";
+			return new string(' ', depth * 2) + name + own + "\n" + children;
+		}
+
+		/// <summary>The name a path gives the object: its own, with #2, #3 after the first of that name among its siblings.</summary>
+		static string nameOf(Transform t)
+		{
+			int n = 0;
+			foreach (Transform sibling in t.parent)
+			{
+				if (!sibling.gameObject.activeSelf || sibling.name != t.name) continue;
+				n++;
+				if (sibling == t) break;
+			}
+			return n <= 1 ? t.name : t.name + "#" + n;
+		}
+
+		/// <summary>The active object at a path of names from a scene root; "name#2" is the second active sibling of that name.</summary>
+		public static GameObject Find(string path)
+		{
+			Transform current = null;
+			foreach (string part in path.Trim('/').Split('/'))
+			{
+				int hash = part.LastIndexOf('#');
+				int nth = 1;
+				string name = part;
+				if (hash > 0 && int.TryParse(part.Substring(hash + 1), out nth)) name = part.Substring(0, hash);
+				else nth = 1;
+				Transform found = null;
+				int seen = 0;
+				System.Collections.Generic.IEnumerable<Transform> candidates = current == null
+					? Engine.Roots.Select(r => r.transform)
+					: current.Cast<Transform>();
+				foreach (Transform c in candidates)
+				{
+					if (!c.gameObject.activeSelf || c.name != name) continue;
+					if (++seen == nth) { found = c; break; }
+				}
+				if (found == null) return null;
+				current = found;
+			}
+			return current != null && current.gameObject.activeInHierarchy ? current.gameObject : null;
 		}
 	}
 }

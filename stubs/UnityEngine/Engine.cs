@@ -166,23 +166,6 @@ namespace UnityEngine
 			get { return objects.Where(go => go.transform.parent == null && !go.isAsset && !go.destroyed).ToArray(); }
 		}
 
-		internal static GameObject find(string path)
-		{
-			string trimmed = path.TrimStart('/');
-			int slash = trimmed.IndexOf('/');
-			string rootName = slash < 0 ? trimmed : trimmed.Substring(0, slash);
-			foreach (GameObject root in Roots)
-			{
-				if (root.name != rootName || !root.activeSelf) continue;
-				if (slash < 0) return root;
-				Transform t = root.transform.Find(trimmed.Substring(slash + 1));
-				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-			}
-			if (slash < 0 && !path.StartsWith("/"))
-				return objects.FirstOrDefault(go => go.name == path && go.activeInHierarchy);
-			return null;
-		}
-
 		internal static Component addComponent(GameObject go, Type type)
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);

@@ -144,8 +144,6 @@ namespace UnityEngine
 			if (!Engine.sendMessage(this, method, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + method + " has no receiver!");
 		}
-
-		public static GameObject Find(string path) { return Engine.find(path); }
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }

@@ -149,10 +149,14 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<string, Func<Object>> providers = new Dictionary<string, Func<Object>>();
+		static readonly Dictionary<string, Func<string, Object>> folders = new Dictionary<string, Func<string, Object>>();
 		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
 		/// <summary>Registers how the start builds the asset at a Resources path; it is built once, on first load.</summary>
 		public static void Provide(string path, Func<Object> build) { providers[path] = build; loaded.Remove(path); }
+
+		/// <summary>Registers how the start builds any asset in a Resources folder, from the asset's name.</summary>
+		public static void ProvideFolder(string folder, Func<string, Object> build) { folders[folder.TrimEnd('/') + "/"] = build; }
 
 		/// <summary>A registered asset, else a text file under Resources/ beside the program as a TextAsset, else null.</summary>
 		public static Object Load(string path)
@@ -160,7 +164,10 @@ namespace UnityEngine
 			Object asset;
 			if (loaded.TryGetValue(path, out asset)) return asset;
 			Func<Object> build;
+			int slash = path.LastIndexOf('/');
+			Func<string, Object> folder;
 			if (providers.TryGetValue(path, out build)) asset = Engine.BuildAsset(build);
+			else if (slash > 0 && folders.TryGetValue(path.Substring(0, slash + 1), out folder)) asset = Engine.BuildAsset(() => folder(path.Substring(slash + 1)));
 			else
 			{
 				string file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
