@@ -23,13 +23,17 @@ public class ChessPostman {
 	ChessmanVersionData _versionData;
 
 	/// <summary>
-	/// Fetches the dictionary when the server's version differs from the one kept, and keeps it.
+	/// Fetches the dictionary when the server's version differs from the one kept on the device,
+	/// and keeps it.
 	/// </summary>
 	public void checkChessmanDictionaryVersion(Action onOK, APIPostman.OnFail onFail) {
-		getDictionary();
+		ChessmanVersionData local = DCIo.instance.readPersistentData<ChessmanVersionData>(Constants.ChessmanVersionData);
+		if (local != null) {
+			_versionData = local;
+		}
 
 		Hashtable parameters = new Hashtable();
-		parameters.Add("int version", _versionData == null ? -1 : _versionData.version);
+		parameters.Add("int version", local == null ? -1 : local.version);
 
 		APIPostman.instance.send<ChessmanVersionData>("chess/getDictionary", parameters, (ConnectionData<ChessmanVersionData> response) => {
 			if (response.result != null) {
