@@ -66,7 +66,7 @@ public class ChessmanFactory : DCScriptBase
 		cs.transform.localScale = Vector3.one;
 		Chessman cm = cs.GetComponent<Chessman>();
 		
-		cm.sprite.atlas = resourceLoader.getChessmanAtlas(data.atlasName);
+		cm.sprite.atlas = resourceLoader.getChessmanAtlas(data.atlas);
 		cm.sprite.spriteName = data.sprite;
 		
 		// The overlay object is switched off when there is no overlay sprite. Otherwise it uses

@@ -81,6 +81,7 @@ public class GPBattleStartState : FSMState<GamePlayManager>
         );
 
         yield return gm.StartCoroutine ( gm.deadFlow.runDeadFlow() );
+        NotificationCenter.DefaultCenter().postNotification(Constants.EndOfBattleStartEventName, gm, null);
     }
 
     IEnumerator coBattleEnd()
@@ -91,6 +92,7 @@ public class GPBattleStartState : FSMState<GamePlayManager>
             gm.eventCenter.startEvent(ChessmanComponent.Type.BattleEnd, gm, endData)
         );
         yield return gm.StartCoroutine ( gm.deadFlow.runDeadFlow() );
+        NotificationCenter.DefaultCenter().postNotification(Constants.BattleEndEventName, gm, null);
     }
 
 

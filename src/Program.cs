@@ -11,7 +11,8 @@ public static class Program
 	{
 		register();
 		string scene = args.Length > 0 ? args[0] : "logo";
-		Device.Run(scene, System.Console.In, System.Console.Out, null);
+		TestingScene.testName = args.Length > 1 ? args[1] : null;
+		Device.Run(scene, System.Console.In, System.Console.Out, TestingScene.running);
 	}
 
 	/// <summary>
@@ -21,5 +22,7 @@ public static class Program
 	{
 		Prefabs.register();
 		Engine.RegisterScene("game play", GamePlayScene.build);
+		Engine.RegisterScene("testing", TestingScene.build);
+		Engine.RegisterScene("strategy testing", TestingScene.buildStrategy);
 	}
 }

@@ -118,6 +118,9 @@ namespace UnityEngine
 			Time.reset();
 		}
 
+		/// <summary>Whether the behaviour still runs a coroutine.</summary>
+		public static bool Busy(MonoBehaviour mb) { return !mb.destroyed && mb.coroutines.Count > 0; }
+
 		static void start(Behaviour b)
 		{
 			b.started = true;
