@@ -16,6 +16,8 @@ public class DCLocalization
 			if (_instance == null)
 			{
 				_instance = new DCLocalization();
+				// Until this run's check, the strings kept from the last one show.
+				_instance.setDownloadDictionary(DownloadPostman.instance.getKeptStringDictionary());
 			}
 			return _instance;
 		}

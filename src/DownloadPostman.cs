@@ -11,7 +11,8 @@ using System.Collections.Generic;
 public class DownloadPostman {
     public enum ErrorCode : int {
         CannotWriteFile = 1,
-        DecompressFail = 2
+        DecompressFail = 2,
+        DownloadFail = 3
     };
 
     public class AssetDownloadProgress {
@@ -24,11 +25,6 @@ public class DownloadPostman {
             currentFile = current;
             totalFiles = total;
             currentProgress = progress;
-            if (current == total) {
-                everythingOK = true;
-            } else {
-                everythingOK = false;
-            }
         }
     }
     
@@ -183,7 +179,7 @@ public class DownloadPostman {
                         onProgress (new AssetDownloadProgress (currentFile, totalFiles, retryWww.progress));
                     }
                     if (checkDownloadResult (retryWww, bundleInfo.compressHash) == false) {
-                        onError (ErrorCode.DecompressFail);
+                        onError (ErrorCode.DownloadFail);
                         yield break;
                     }
                     downloadedBytes = retryWww.bytes;
@@ -223,6 +219,9 @@ public class DownloadPostman {
             }
             onProgress (new AssetDownloadProgress (currentFile, totalFiles, 1.0f));
         }
+        AssetDownloadProgress done = new AssetDownloadProgress (totalFiles, totalFiles, 1.0f);
+        done.everythingOK = true;
+        onProgress (done);
     }
 
     private bool checkDownloadResult (WWW www, string hashString) {
@@ -260,6 +259,14 @@ public class DownloadPostman {
 
 
     #region Dictionary
+    /// <summary>
+    /// The strings kept on the device from the last check, null when none are.
+    /// </summary>
+    public Dictionary<string, string> getKeptStringDictionary () {
+        string localJson = DCIo.instance.readPersistentString ("d_4");
+        return localJson == null ? null : JsonData<StringVersionData>.convertFromJson (decrypt (localJson)).dictionary;
+    }
+
     /// <summary>
     /// Check for localized string dictionary updates
     /// </summary>

@@ -266,10 +266,20 @@ public class LogoManager : DCBase {
 	private void onAssetBundleDownloadError(DownloadPostman.ErrorCode error) {
 		Screen.sleepTimeout = SleepTimeout.SystemSetting;
 		
+		ButtonInfo retryButtonInfo = new ButtonInfo();
+		retryButtonInfo.buttonText = DCLocalization.instance.Get("dialog_btn_retry");
+		retryButtonInfo.callback = delegate() {
+			dialogController.hideConnectionDialogThen(checkAssetBundleInfo);
+		};
+		List<ButtonInfo> buttonInfoList = new List<ButtonInfo>();
+		buttonInfoList.Add(retryButtonInfo);
+		
 		if(error == DownloadPostman.ErrorCode.CannotWriteFile) {
-			dialogController.showConnectionMessage(DCLocalization.instance.Get("dialog_msg_write_file_failed"), null);
+			dialogController.showConnectionMessage(DCLocalization.instance.Get("dialog_msg_write_file_failed"), buttonInfoList);
 		} else if(error == DownloadPostman.ErrorCode.DecompressFail) {
-			dialogController.showConnectionMessage(DCLocalization.instance.Get("dialog_msg_decompress_failed"), null);
+			dialogController.showConnectionMessage(DCLocalization.instance.Get("dialog_msg_decompress_failed"), buttonInfoList);
+		} else {
+			handleCheckAssetBundleInfoError(ServerConnection.ErrorCode.ConnectionError, null, null);
 		}
 	}
 	
@@ -363,7 +373,8 @@ public class LogoManager : DCBase {
 	}
 
 	private string getUserLoginKey() {
-		if(loginKeyInput == null) {
+		// The dialog is destroyed once hidden; its input still holds the key typed.
+		if(object.ReferenceEquals(loginKeyInput, null)) {
 			return string.Empty;
 		}
 		return loginKeyInput.value;

@@ -27,9 +27,11 @@ public partial class GameServer
 			return session(a);
 		};
 
-		// The new account's transfer code waits in its messages.
+		// The new account's transfer code waits in its messages. While needLoginKey is set, no login
+		// key is valid: every one is refused with the client's code "000008".
 		routes["auth/createAccount"] = call =>
 		{
+			if ((bool)settings["needLoginKey"]) throw new Refusal("000008", "no login key is valid");
 			Account a = new Account();
 			a.player = (JObject)playerTemplate.DeepClone();
 			a.player["playerName"] = call.text("playerName");
