@@ -22,6 +22,7 @@ public static class Program
 	{
 		Prefabs.register();
 		Engine.RegisterScene("game play", GamePlayScene.build);
+		Engine.RegisterScene("logo", LogoScene.build);
 		Engine.RegisterScene("testing", TestingScene.build);
 		Engine.RegisterScene("strategy testing", TestingScene.buildStrategy);
 	}
