@@ -151,7 +151,52 @@ public static class Prefabs
 		go.AddComponent<UISprite>();
 		go.AddComponent<ParticleSystem>();
 		go.AddComponent<Animation>();
+		if (name == "firestorm") firestorm(go);
+		if (name == "dungeon utl keelung") keelungWords(go);
+		if (name == "particle sword")
+		{
+			Sword sword = go.AddComponent<Sword>();
+			sword.target = go;
+			sword.particle = go.GetComponent<ParticleSystem>();
+		}
 		return go;
+	}
+
+	/// <summary>
+	/// Three fireballs, each on a path of its own, three loops each.
+	/// </summary>
+	static void firestorm(GameObject go)
+	{
+		Firestorm firestorm = go.AddComponent<Firestorm>();
+		firestorm.fireballPrefab = Engine.BuildAsset(() => effect("fireball"));
+		firestorm.fireballNum = 3;
+		firestorm.repeatTimes = 3;
+		for (int i = 0; i < firestorm.fireballNum; i++)
+		{
+			iTweenPath path = SceneKit.add<iTweenPath>(go.transform, firestorm.pathPrefix + i);
+			path.pathName = path.name;
+			path.nodes.Add(new Vector3(-200 + 200 * i, 400));
+			path.nodes.Add(new Vector3(-100 + 100 * i, 0));
+		}
+	}
+
+	/// <summary>
+	/// The four words of the dungeon's ultimate, with where each shows and where it leaves to.
+	/// </summary>
+	static void keelungWords(GameObject go)
+	{
+		DungeonUltKeelung ult = go.AddComponent<DungeonUltKeelung>();
+		ult.words = new GameObject[4];
+		ult.activePosition = new GameObject[4];
+		ult.inactivePosition = new GameObject[4];
+		for (int i = 0; i < 4; i++)
+		{
+			ult.words[i] = SceneKit.add<UISprite>(go.transform, "word" + i).gameObject;
+			ult.activePosition[i] = SceneKit.child(go.transform, "active" + i);
+			ult.activePosition[i].transform.localPosition = new Vector3(-150 + 100 * i, 0);
+			ult.inactivePosition[i] = SceneKit.child(go.transform, "inactive" + i);
+			ult.inactivePosition[i].transform.localPosition = new Vector3(-150 + 100 * i, 600);
+		}
 	}
 
 	#region dialogs

@@ -86,7 +86,8 @@ namespace UnityEngine
 					end(false);
 					return;
 				}
-				if (stopped) { executing = false; end(false); return; }
+				// Stopped by its own last step (its object made inactive), it has still ended.
+				if (stopped) { executing = false; end(!moved && stack.Count == 1); return; }
 				if (!moved) { stack.Pop(); continue; }
 				object y = top.Current;
 				frameYielded = Time.frameCount;

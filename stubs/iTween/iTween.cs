@@ -39,7 +39,7 @@ public class iTween : MonoBehaviour
 	static void launch(GameObject target, Hashtable args, string kind)
 	{
 		iTween t = target.AddComponent<iTween>();
-		t.args = args;
+		t.args = (Hashtable)args.Clone();
 		t.local = args.ContainsKey("islocal") ? (bool)args["islocal"] : kind != "move to";
 		t.realTime = args.ContainsKey("ignoretimescale") && (bool)args["ignoretimescale"];
 		t.delay = args.ContainsKey("delay") ? System.Convert.ToSingle(args["delay"]) : 0f;
