@@ -24,11 +24,6 @@ public class DownloadPostman {
             currentFile = current;
             totalFiles = total;
             currentProgress = progress;
-            if (current == total) {
-                everythingOK = true;
-            } else {
-                everythingOK = false;
-            }
         }
     }
     
@@ -223,6 +218,9 @@ public class DownloadPostman {
             }
             onProgress (new AssetDownloadProgress (currentFile, totalFiles, 1.0f));
         }
+        AssetDownloadProgress done = new AssetDownloadProgress (totalFiles, totalFiles, 1.0f);
+        done.everythingOK = true;
+        onProgress (done);
     }
 
     private bool checkDownloadResult (WWW www, string hashString) {

@@ -201,6 +201,7 @@ public class PageTutorial : LobbyPage {
 			lm.dialogController.hideTopDialog();
 
 		} else {
+			lm.dialogController.hideTopDialog();
 			var buttonInfo = new ButtonInfo();
 			buttonInfo.buttonText = lo.Get("dialog_btn_ok");
 			buttonInfo.callback = delegate() {

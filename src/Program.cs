@@ -21,5 +21,6 @@ public static class Program
 	{
 		Prefabs.register();
 		Engine.RegisterScene("game play", GamePlayScene.build);
+		Engine.RegisterScene("lobby", LobbyScene.build);
 	}
 }

@@ -52,6 +52,10 @@ public static class Prefabs
 		Resources.Provide("Prefab/chest light", () => SceneKit.add<ChestLight>(null, "chest light").gameObject);
 		Resources.Provide("Prefab/chest explosion", () => SceneKit.add<ChestExplosion>(null, "chest explosion").gameObject);
 		Resources.ProvideFolder("Prefab/Effect", effect);
+		Resources.Provide("Prefab/select leader panel", selectLeaderPanel);
+		Resources.Provide("Prefab/tutorial 3", () => SceneKit.add<DCTutorial3>(null, "tutorial 3").gameObject);
+		Resources.Provide("Prefab/tutorial 4", () => SceneKit.add<DCTutorial4>(null, "tutorial 4").gameObject);
+		Resources.Provide("Prefab/tutorial 5", () => SceneKit.add<DCTutorial5>(null, "tutorial 5").gameObject);
 	}
 
 	/// <summary>
@@ -110,6 +114,23 @@ public static class Prefabs
 		c.uiEventHandler = SceneKit.put<DCUIEventHandler>(go);
 		SceneKit.wire(c);
 		return go;
+	}
+
+	/// <summary>
+	/// The first leaders a new player picks from, one candidate each: "candidate0", "candidate1".
+	/// </summary>
+	static GameObject selectLeaderPanel()
+	{
+		SelectFirstLeaderPanel panel = SceneKit.add<SelectFirstLeaderPanel>(null, "select leader panel");
+		panel.leaderIds = new[] { "hero_1_cyanogen", "hero_12" };
+		panel.candidates = new DisplayChessman[panel.leaderIds.Length];
+		for (int i = 0; i < panel.candidates.Length; i++)
+		{
+			panel.candidates[i] = displayChessman().GetComponent<DisplayChessman>();
+			panel.candidates[i].name = "candidate" + i;
+			panel.candidates[i].transform.parent = panel.transform;
+		}
+		return panel.gameObject;
 	}
 
 	static GameObject enchantment()
