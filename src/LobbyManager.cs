@@ -195,6 +195,7 @@ public class LobbyManager : DCBase {
         ButtonInfo okButton = new ButtonInfo ();
         okButton.buttonText = localization.Get ("dialog_btn_ok");
         okButton.callback = delegate() {
+            dialogController.hideTopDialog ();
             changePage (getPage ("news"));
         };
         List<ButtonInfo> buttons = new List<ButtonInfo> () { okButton };

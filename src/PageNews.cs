@@ -211,6 +211,7 @@ public class PageNews : LobbyPage
         // default page.
         if (_data.newMessages > 0)
         {
+            lm.dialogController.hideTopDialog();
             List<ButtonInfo> buttons = new List<ButtonInfo>(1);
             ButtonInfo button = new ButtonInfo();
             button.buttonText = l10n.Get("dialog_btn_ok");
