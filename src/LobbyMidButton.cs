@@ -3,14 +3,13 @@ using UnityEngine;
 
 /// <summary>
 /// A row button of the lobby's lists. A tap calls onClickButton with the button, even while it is
-/// disabled: disabled only greys its widgets, so the page can tell the player why nothing happens
-/// (a step not reached, a free recharge used today).
+/// disabled, so the page can tell the player why nothing happens (a step not reached, a free
+/// recharge used today).
 /// </summary>
 public class LobbyMidButton : DCBase {
 	public delegate void OnClickButton(LobbyMidButton button);
 
 	public OnClickButton onClickButton;
-	public UIWidget[] childSprites;
 
 	bool _enabled = true;
 
@@ -20,11 +19,6 @@ public class LobbyMidButton : DCBase {
 		}
 		set {
 			_enabled = value;
-			if (childSprites != null) {
-				for (int i = 0; i < childSprites.Length; i++) {
-					childSprites[i].color = value ? Color.white : Color.grey;
-				}
-			}
 		}
 	}
 

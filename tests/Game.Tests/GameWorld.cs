@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -28,8 +29,17 @@ public class GameWorld : IDisposable
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", folder);
 		Engine.Reset();
+		forgetSingletons();
 		Program.register();
 		Authentication.instance.reset();
+	}
+
+	/// <summary>The game's singletons start afresh, as in a new process: no cache of another test's server.</summary>
+	static void forgetSingletons()
+	{
+		foreach (Type type in typeof(Program).Assembly.GetTypes())
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+				if (field.FieldType == type && !field.IsInitOnly && !type.IsGenericTypeDefinition) field.SetValue(null, null);
 	}
 
 	public void Dispose()
