@@ -25,5 +25,6 @@ public static class Program
 		Engine.RegisterScene("logo", LogoScene.build);
 		Engine.RegisterScene("testing", TestingScene.build);
 		Engine.RegisterScene("strategy testing", TestingScene.buildStrategy);
+		Engine.RegisterScene("lobby", LobbyScene.build);
 	}
 }
