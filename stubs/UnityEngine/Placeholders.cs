@@ -42,14 +42,16 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
-		readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
+		// Kept as the engine keeps them, in lists, so a copy of the object has the same clips.
+		[SerializeField] List<string> clipNames = new List<string>();
+		[SerializeField] List<AnimationClip> clips = new List<AnimationClip>();
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		public AnimationState this[string name]
 		{
 			get
 			{
 				AnimationState s;
-				if (!clips.ContainsKey(name)) return null;
+				if (!clipNames.Contains(name)) return null;
 				if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState();
 				return s;
 			}
@@ -58,12 +60,17 @@ namespace UnityEngine
 		public bool isPlaying { get { return false; } }
 		public bool IsPlaying(string name) { return false; }
 		public bool Play() { return clip != null; }
-		public bool Play(string name) { return clips.ContainsKey(name); }
+		public bool Play(string name) { return clipNames.Contains(name); }
 		public void CrossFade(string name) { }
 		public void Stop() { }
 		public void Rewind() { }
-		public void AddClip(AnimationClip clip, string newName) { clips[newName] = clip; }
-		public AnimationClip GetClip(string name) { AnimationClip c; return clips.TryGetValue(name, out c) ? c : null; }
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			int i = clipNames.IndexOf(newName);
+			if (i < 0) { clipNames.Add(newName); clips.Add(clip); }
+			else clips[i] = clip;
+		}
+		public AnimationClip GetClip(string name) { int i = clipNames.IndexOf(name); return i < 0 ? null : clips[i]; }
 	}
 
 	public class Collider : Component
