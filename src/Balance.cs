@@ -106,9 +106,9 @@ public class Balance : ChessmanComponent, IDidEnterBattlefield {
 		
 		// Summons go to the other side from this piece's camp.
 		if (_chessman.camp == DCPlayer.Camp.Dungeon) {
-			enemyPlayer = gm.dungeon;
-		} else {
 			enemyPlayer = gm.hero;
+		} else {
+			enemyPlayer = gm.dungeon;
 		}
 		
 		for (int i = 0; i < summonData.Length; i++) {
