@@ -16,6 +16,15 @@ public class AttackNearOne : CombatComponent
 		return DCLocalization.instance.Get("battleinfo_attack_near_one_desc");
 	}
 
+	/// <summary>
+	/// Always the cells next to the unit: a "range" param does not widen a melee strike.
+	/// </summary>
+	protected override void initParam(Dictionary<string, string> param)
+	{
+		base.initParam(param);
+		range = defaultRange();
+	}
+
 	public override List<Vector3> getActionArea(Vector3 fromPoint)
 	{
 		return getActionArea(fromPoint, range);

@@ -56,9 +56,22 @@ public abstract class CombatComponent : ChessmanComponent, IUnitCombat
 		return e.sender == (object)this;
 	}
 
+	/// <summary>
+	/// A unit's own combat is its way of fighting, not an ability laid on it: a dispel leaves it.
+	/// </summary>
+	public override bool canBeDispelled()
+	{
+		return false;
+	}
+
+	/// <summary>
+	/// A strike back is owed to every attack the unit was in reach of, so it is struck even when
+	/// that attack has just brought the unit to 0 hp (the dead leave the board only in the dead
+	/// flow after it); the battle itself sends only living units to fight.
+	/// </summary>
 	public override IEnumerator onReceiveEvent(GPEvent e)
 	{
-		if (_chessman.inBattle && _chessman.hp > 0)
+		if (_chessman.inBattle && (_chessman.hp > 0 || (bool)e.data["isCounter"]))
 		{
 			yield return StartCoroutine(_chessman.combatFlow(this, e.data));
 		}
