@@ -187,7 +187,8 @@ public abstract class GamePlayTestScript : DCBase
 	#region board
 	/// <summary>
 	/// Takes every unit, enchantment and castle off the board and empties the graveyards, puts
-	/// both camps back to full hp, then places each start datum at once.
+	/// both camps back to full hp, then places each start datum at once: its customize is laid
+	/// over the stored piece, all but the components, which are the customize's own.
 	/// </summary>
 	protected void resetBattlefield(global::DungeonChessmanStartData[] startData = null)
 	{
@@ -217,7 +218,10 @@ public abstract class GamePlayTestScript : DCBase
 			ChessmanData data = ResourceLoader.instance.getChessmanData(d.id);
 			if (!string.IsNullOrEmpty(d.customize))
 			{
-				data = ChessmanData.overwrite(data, JsonData<ChessmanData>.convertFromJson(d.customize));
+				// A script's unit has the components it is given, none when it gives none.
+				ChessmanData custom = JsonData<ChessmanData>.convertFromJson(d.customize);
+				data = ChessmanData.overwrite(data, custom);
+				data.components = custom.components;
 			}
 			Chessman c = ChessmanFactory.instance.createChessman(data, gm.bf.unitFolder, d.camp);
 			if (uc.tryAddUnit(c, d.point))
@@ -370,19 +374,31 @@ public abstract class GamePlayTestScript : DCBase
 		return StartCoroutine(coPlay(gm.dungeon.hand[handIndex], point, actionIndex, sacrifices));
 	}
 
+	/// <summary>
+	/// Uses the leader's skill on the point, as a player does: a skill on a point shows its flags
+	/// on its valid points only, so on any other point it does nothing.
+	/// </summary>
 	protected Coroutine useLeaderSkillOn(int leaderIndex, Vector3 point, int actionIndex = 0)
 	{
-		return StartCoroutine(coPlay(gm.hero.leader[leaderIndex], point, actionIndex, null));
+		return StartCoroutine(coPlay(gm.hero.leader[leaderIndex], point, actionIndex, null, true));
 	}
 
 	protected Coroutine useDungeonSkillOn(int leaderIndex, Vector3 point, int actionIndex = 0)
 	{
-		return StartCoroutine(coPlay(gm.dungeon.leader[leaderIndex], point, actionIndex, null));
+		return StartCoroutine(coPlay(gm.dungeon.leader[leaderIndex], point, actionIndex, null, true));
 	}
 
-	IEnumerator coPlay(Chessman card, Vector3 point, int actionIndex, List<Chessman> sacrifices)
+	IEnumerator coPlay(Chessman card, Vector3 point, int actionIndex, List<Chessman> sacrifices, bool skill = false)
 	{
 		IChessmanAction action = card.getComponents<IChessmanAction>()[actionIndex];
+		if (skill && action is ActionOnPoint)
+		{
+			List<Vector3> validPoints = action.getValidPoints();
+			if (validPoints == null || !validPoints.Contains(point))
+			{
+				yield break;
+			}
+		}
 		ISacrificeAction sacrifice = action as ISacrificeAction;
 		if (sacrifice != null && sacrifices != null)
 		{
@@ -400,8 +416,8 @@ public abstract class GamePlayTestScript : DCBase
 
 	#region data
 	/// <summary>
-	/// A plain unit, a fresh one each call: power 2, hp 4, played onto the board and fighting the
-	/// units around it.
+	/// A plain unit, a fresh one each call: hp 1 and power 0, so it can be played onto the board
+	/// and has a melee combat, yet strikes no one until a script gives it power.
 	/// </summary>
 	protected virtual ChessmanData defaultChessmanData()
 	{
@@ -410,8 +426,8 @@ public abstract class GamePlayTestScript : DCBase
 		data.type = Chessman.ChessmanType.Unit;
 		data.atlas = "chessman atlas 0";
 		data.sprite = "chessman 0";
-		data.power = data.originalPower = 2;
-		data.hp = data.maxHp = 4;
+		data.power = data.originalPower = 0;
+		data.hp = data.maxHp = 1;
 		data.components = new ChessmanComponentData[2];
 		data.components[0] = new ChessmanComponentData();
 		data.components[0].type = ChessmanComponent.Type.ChessmanAction;
