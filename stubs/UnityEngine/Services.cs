@@ -155,8 +155,13 @@ namespace UnityEngine
 		/// <summary>Registers how the start builds the asset at a Resources path; it is built once, on first load.</summary>
 		public static void Provide(string path, Func<Object> build) { providers[path] = build; loaded.Remove(path); }
 
-		/// <summary>Registers how the start builds any asset in a Resources folder, from the asset's name.</summary>
-		public static void ProvideFolder(string folder, Func<string, Object> build) { folders[folder.TrimEnd('/') + "/"] = build; }
+		/// <summary>Registers how the start builds any asset in a Resources folder, from the asset's name; assets built before are built again.</summary>
+		public static void ProvideFolder(string folder, Func<string, Object> build)
+		{
+			folder = folder.TrimEnd('/') + "/";
+			folders[folder] = build;
+			foreach (string path in new List<string>(loaded.Keys)) if (path.StartsWith(folder)) loaded.Remove(path);
+		}
 
 		/// <summary>A registered asset, else a text file under Resources/ beside the program as a TextAsset, else null.</summary>
 		public static Object Load(string path)
