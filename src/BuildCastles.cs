@@ -92,7 +92,7 @@ public class BuildCastles : ChessmanComponent, IDidEnterBattlefield {
 				
 				yield return StartCoroutine(gm.uiController.summonCastle(castle, _chessman.point));
 				// Rebuilt castle is marked taken by this piece; the newly created castle above is
-				// not.
+				// taken as the castle controller adds it.
 				castle.taken(_chessman);
 			}
 		}

@@ -4,19 +4,48 @@ using System.Collections.Generic;
 /// <summary>
 /// The castles on the board by point. At each turn start every castle notes who holds it; at
 /// the end of the battle each castle held deals its keep score to the other camp, and each
-/// castle lost since the turn start costs its holder the lose score.
+/// castle lost since the turn start costs its holder the lose score. As the enchantments do,
+/// a castle is held by the unit on its point: from when it is added, and again after each move.
 /// </summary>
 public class CastleController : DCBase {
 	private Dictionary<Vector3, GamePlayCastle> _castles = new Dictionary<Vector3, GamePlayCastle>();
 
+	private void OnEnable() {
+		Quaritix.NotificationCenter.DefaultCenter().onNotification("on unit position change", null, onUnitPositionChange);
+	}
+
+	private void OnDestroy() {
+		Quaritix.NotificationCenter.DefaultCenter().offNotification("on unit position change", onUnitPositionChange);
+	}
+
 	/// <summary>
-	/// False when the point already has a castle.
+	/// A castle whose point a unit left is released, one a unit moved onto is taken.
+	/// </summary>
+	private bool onUnitPositionChange(string notification, object sender, Dictionary<string, object> moreInfo) {
+		GamePlayManager gm = GamePlayManager.instance;
+		foreach (KeyValuePair<Vector3, GamePlayCastle> pair in _castles) {
+			Chessman target;
+			if (gm.bf.unitController.tryGetChessman(pair.Key, out target)) {
+				pair.Value.taken(target);
+			} else if (pair.Value.takenBy != null) {
+				pair.Value.release();
+			}
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// False when the point already has a castle; a unit on the point holds the castle added.
 	/// </summary>
 	public bool tryAddCastle(GamePlayCastle castle, Vector3 point) {
 		if (_castles.ContainsKey(point)) {
 			return false;
 		}
 		_castles.Add(point, castle);
+		Chessman target;
+		if (GamePlayManager.instance.bf.unitController.tryGetChessman(point, out target)) {
+			castle.taken(target);
+		}
 		return true;
 	}
 

@@ -5,8 +5,9 @@ using System.Collections.Generic;
 /// <summary>
 /// Units whose hp reached 0 wait here until the flow runs. runDeadFlow takes them one by one:
 /// WillDie, which a listener may cancel, then the unit's own death (Chessman.deadFlow: to the
-/// graveyard, LeaveBattlefield, DidDie) between WillEnterGraveyard and DidEnterGraveyard. The
-/// events may kill more units, which are resolved in the same run.
+/// graveyard, LeaveBattlefield, DidDie) between WillEnterGraveyard and DidEnterGraveyard, after
+/// which it is out of the battle. The events may kill more units, which are resolved in the same
+/// run.
 /// </summary>
 public class DeadFlow : DCBase {
 	private List<Chessman> _deadChessmen = new List<Chessman>();
@@ -49,6 +50,11 @@ public class DeadFlow : DCBase {
 			yield return gm.StartCoroutine(chessman.deadFlow(damageData));
 			gm.eventCenter.pushEvent(ChessmanComponent.Type.DidEnterGraveyard, chessman, gm.eventCenter.defaultData(ChessmanComponent.Type.DidEnterGraveyard));
 			yield return gm.StartCoroutine(gm.eventCenter.startEvent());
+			// Out of the battle once its death is told, as a sacrifice is: its components and
+			// conditions stop, so its auras leave the units around it.
+			if (chessman != null) {
+				chessman.inBattle = false;
+			}
 		}
 	}
 }

@@ -101,8 +101,8 @@ public class Hyakka : ChessmanComponent, IBattleStart
 		if(hitC != null)
 		{
 			// A unit found in the path still stops the shuriken, but it takes no damage if it
-			// ignores leader skills, is on this unit's side or already has zero HP.
-			if(hitC.cm.getCapabilityFilterLevel() == (int)UnitController.CapabilityFilterLevel.ImmuneLeaderSkill)
+			// ignores leader skills (a mascot too), is on this unit's side or already has zero HP.
+			if(hitC.cm.getCapabilityFilterLevel() >= (int)UnitController.CapabilityFilterLevel.ImmuneLeaderSkill)
 			{
 				hitC = null;
 			}

@@ -159,8 +159,8 @@ public class ImpFireStorm : ComponentImplement
 
     protected virtual List<Chessman> getTargetList(GamePlayManager gm)
     {
-        // The camp that is hit matches the caster's own camp value and is chosen with the
-        // ImmuneLeaderSkill filter.
+        // The camp that is hit matches the caster's own camp value; as for the fireball, a dungeon
+        // caster chooses with the ImmuneLeaderSkill filter and any other with Regular.
         if(_chessman.camp == DCPlayer.Camp.Dungeon)
         {
             return gm.bf.unitController.getChessmanList(
@@ -172,7 +172,7 @@ public class ImpFireStorm : ComponentImplement
         {
             return gm.bf.unitController.getChessmanList(
                 DCPlayer.Camp.Hero, 
-                UnitController.CapabilityFilterLevel.ImmuneLeaderSkill
+                UnitController.CapabilityFilterLevel.Regular
             );
         }
     }

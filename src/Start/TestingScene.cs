@@ -19,7 +19,7 @@ public static class TestingScene
 
 	public static void build()
 	{
-		GamePlayScene.buildBattle();
+		testData(GamePlayScene.buildBattle());
 		GameObject go = SceneKit.child(null, "TestingChain");
 		go.AddComponent<TestingPrefabs>().dialogControllerPrefab = Prefabs.dialogController();
 		TestingChain testing = go.AddComponent<TestingChain>();
@@ -33,7 +33,7 @@ public static class TestingScene
 
 	public static void buildStrategy()
 	{
-		GamePlayScene.buildBattle();
+		testData(GamePlayScene.buildBattle());
 		StrategyTestingChain testing = SceneKit.child(null, "TestingChain").AddComponent<StrategyTestingChain>();
 		if (!string.IsNullOrEmpty(testName))
 		{
@@ -41,6 +41,16 @@ public static class TestingScene
 			testing.currentTestName = testName;
 		}
 		chain = testing;
+	}
+
+	/// <summary>
+	/// The battle of a test scene starts from the test supplier of dungeon data: an empty board,
+	/// no castles, no cards and both camps at the default hp, which the scripts set up themselves.
+	/// </summary>
+	static void testData(GamePlayManager gm)
+	{
+		Object.Destroy(gm.dungeonDataPostman);
+		gm.dungeonDataPostman = gm.gameObject.AddComponent<FooDungeonDataPostman>();
 	}
 
 	/// <summary>
