@@ -43,7 +43,8 @@ public class iTween : MonoBehaviour
 		t.local = args.ContainsKey("islocal") ? (bool)args["islocal"] : kind != "move to";
 		t.realTime = args.ContainsKey("ignoretimescale") && (bool)args["ignoretimescale"];
 		t.delay = args.ContainsKey("delay") ? System.Convert.ToSingle(args["delay"]) : 0f;
-		t.loop = args.ContainsKey("looptype") ? (LoopType)args["looptype"] : LoopType.none;
+		// As in iTween, the loop type may be given as a LoopType or by its name, in any case.
+		t.loop = !args.ContainsKey("looptype") ? LoopType.none : args["looptype"] is LoopType ? (LoopType)args["looptype"] : (LoopType)System.Enum.Parse(typeof(LoopType), (string)args["looptype"], true);
 		t.rotate = kind == "rotate by";
 		Vector3 start = t.rotate ? target.transform.localEulerAngles : t.position;
 		if (kind == "move to") t.points = t.pathFrom(start);
