@@ -65,7 +65,7 @@ public class ImpMianasHug : ComponentImplement
     override public List<Vector3> getValidPoints()
     {
         GamePlayManager gm = GamePlayManager.instance;
-        // Dungeon casters cannot target units immune to leader skills, and the other camp can;
+        // Dungeon casters can target units immune to leader skills, and the other camp cannot;
         // this filter must match canDoAction and onConfirmPoint.
         if (_chessman.camp == DCPlayer.Camp.Dungeon)
         {
@@ -141,7 +141,7 @@ public class ImpMianasHug : ComponentImplement
         }
         else
         {
-            isChessmanGot = gm.bf.unitController.tryGetChessman(placeOn, out target);
+            isChessmanGot = gm.bf.unitController.tryGetChessman(placeOn, out target, UnitController.CapabilityFilterLevel.Regular);
         }
 
         if (isChessmanGot)
