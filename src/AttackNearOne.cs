@@ -2,10 +2,17 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Melee: strikes one enemy, chosen at random, among the eight cells around the unit.
+/// Melee: strikes one enemy, chosen at random, among the eight cells around the unit. Its reach
+/// is always one cell; a "range" param does not widen it.
 /// </summary>
 public class AttackNearOne : CombatComponent
 {
+	protected override void initParam(Dictionary<string, string> param)
+	{
+		base.initParam(param);
+		range = 1;
+	}
+
 	public override string getBattleTitle()
 	{
 		return DCLocalization.instance.Get("battleinfo_attack_near_one_title");
