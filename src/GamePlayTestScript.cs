@@ -187,7 +187,8 @@ public abstract class GamePlayTestScript : DCBase
 	#region board
 	/// <summary>
 	/// Takes every unit, enchantment and castle off the board and empties the graveyards, puts
-	/// both camps back to full hp, then places each start datum at once.
+	/// both camps back to full hp, then places each start datum at once; the board lists its
+	/// units in the order they are placed.
 	/// </summary>
 	protected void resetBattlefield(global::DungeonChessmanStartData[] startData = null)
 	{
@@ -197,6 +198,9 @@ public abstract class GamePlayTestScript : DCBase
 			uc.removeUnit(c.point);
 			remove(c);
 		}
+		// A fresh table, as at the start of a battle, so the units are listed in the order placed.
+		uc.enabled = false;
+		uc.enabled = true;
 		foreach (GameObject graveyard in new GameObject[] { gm.heroGraveyardStack, gm.dungeonGraveyardStack })
 		{
 			foreach (Chessman c in graveyard.GetComponentsInChildren<Chessman>(true))
@@ -400,8 +404,8 @@ public abstract class GamePlayTestScript : DCBase
 
 	#region data
 	/// <summary>
-	/// A plain unit, a fresh one each call: power 2, hp 4, played onto the board and fighting the
-	/// units around it.
+	/// A plain unit, a fresh one each call: power 0, hp 1 of 1, played onto the board with a melee
+	/// combat that does not fight until a script gives it power.
 	/// </summary>
 	protected virtual ChessmanData defaultChessmanData()
 	{
@@ -410,8 +414,8 @@ public abstract class GamePlayTestScript : DCBase
 		data.type = Chessman.ChessmanType.Unit;
 		data.atlas = "chessman atlas 0";
 		data.sprite = "chessman 0";
-		data.power = data.originalPower = 2;
-		data.hp = data.maxHp = 4;
+		data.power = data.originalPower = 0;
+		data.hp = data.maxHp = 1;
 		data.components = new ChessmanComponentData[2];
 		data.components[0] = new ChessmanComponentData();
 		data.components[0].type = ChessmanComponent.Type.ChessmanAction;
