@@ -188,7 +188,8 @@ public abstract class GamePlayTestScript : DCBase
 	/// <summary>
 	/// Takes every unit, enchantment and castle off the board and empties the graveyards, puts
 	/// both camps back to full hp, then places each start datum at once: its customize is laid
-	/// over the stored piece, all but the components, which are the customize's own.
+	/// over the stored piece, all but the components, which are the customize's own. The board
+	/// lists its units in the order they are placed.
 	/// </summary>
 	protected void resetBattlefield(global::DungeonChessmanStartData[] startData = null)
 	{
@@ -198,6 +199,9 @@ public abstract class GamePlayTestScript : DCBase
 			uc.removeUnit(c.point);
 			remove(c);
 		}
+		// A fresh table, as at the start of a battle, so the units are listed in the order placed.
+		uc.enabled = false;
+		uc.enabled = true;
 		foreach (GameObject graveyard in new GameObject[] { gm.heroGraveyardStack, gm.dungeonGraveyardStack })
 		{
 			foreach (Chessman c in graveyard.GetComponentsInChildren<Chessman>(true))
