@@ -6,7 +6,7 @@ using JsonFx.Json;
 public class AbsoluteProtection : Condition, ILateModifyDamage
 {
     bool eternal;
-    bool isForRainyKeelung;
+    public bool isForRainyKeelung;
     float damage = 1f;
 
     public AbsoluteProtection() : base()

@@ -84,6 +84,10 @@ public class ImpDungeonUltKeelung : ComponentImplement {
                 protectData.param["damage"] = this.damage.ToString();
                 protectData.param["isForRainyKeelung"] = "true";
                 for (int i = 0; i < allies.Count; i++) {
+                    // A second cast merges into the protection an earlier one gave.
+                    List<ILateModifyDamage> protections = allies[i].cm.getConditions<ILateModifyDamage>();
+                    if (protections != null && protections.Exists(p => p is AbsoluteProtection && ((AbsoluteProtection)p).isForRainyKeelung))
+                        continue;
                     allies[i].cm.addCondition(protectData, this._chessman);
                 }
             }
