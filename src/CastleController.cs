@@ -4,10 +4,35 @@ using System.Collections.Generic;
 /// <summary>
 /// The castles on the board by point. At each turn start every castle notes who holds it; at
 /// the end of the battle each castle held deals its keep score to the other camp, and each
-/// castle lost since the turn start costs its holder the lose score.
+/// castle lost since the turn start costs its holder the lose score. A unit takes a castle when it
+/// enters on it or is moved onto it, and leaves it when it goes or is moved off.
 /// </summary>
 public class CastleController : DCBase {
 	private Dictionary<Vector3, GamePlayCastle> _castles = new Dictionary<Vector3, GamePlayCastle>();
+
+	void OnEnable() {
+		Quaritix.NotificationCenter.DefaultCenter().onNotification("on unit position change", null, onUnitPositionChange);
+	}
+
+	void OnDisable() {
+		Quaritix.NotificationCenter.DefaultCenter().offNotification("on unit position change", onUnitPositionChange);
+	}
+
+	/// <summary>
+	/// Every move posts this; each castle then goes to the unit standing on it, if any.
+	/// </summary>
+	bool onUnitPositionChange(string notification, object sender, Dictionary<string, object> info) {
+		UnitController unitController = GamePlayManager.instance.bf.unitController;
+		foreach (KeyValuePair<Vector3, GamePlayCastle> pair in _castles) {
+			Chessman holder;
+			if (unitController.tryGetChessman(pair.Key, out holder)) {
+				pair.Value.taken(holder);
+			} else if (pair.Value.takenBy != null) {
+				pair.Value.release();
+			}
+		}
+		return true;
+	}
 
 	/// <summary>
 	/// False when the point already has a castle.

@@ -218,6 +218,8 @@ public abstract class GamePlayTestScript : DCBase
 			if (!string.IsNullOrEmpty(d.customize))
 			{
 				data = ChessmanData.overwrite(data, JsonData<ChessmanData>.convertFromJson(d.customize));
+				// overwrite carries no id; the unit keeps the one it was asked for, as ResourceLoader does.
+				data.id = d.id;
 			}
 			Chessman c = ChessmanFactory.instance.createChessman(data, gm.bf.unitFolder, d.camp);
 			if (uc.tryAddUnit(c, d.point))
