@@ -56,9 +56,13 @@ public abstract class CombatComponent : ChessmanComponent, IUnitCombat
 		return e.sender == (object)this;
 	}
 
+	/// <summary>
+	/// A strike back is queued when the hit is dealt and runs after it, so it still goes off when
+	/// that hit was fatal.
+	/// </summary>
 	public override IEnumerator onReceiveEvent(GPEvent e)
 	{
-		if (_chessman.inBattle && _chessman.hp > 0)
+		if (_chessman.inBattle && (_chessman.hp > 0 || (bool)e.data["isCounter"]))
 		{
 			yield return StartCoroutine(_chessman.combatFlow(this, e.data));
 		}

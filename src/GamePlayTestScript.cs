@@ -402,8 +402,9 @@ public abstract class GamePlayTestScript : DCBase
 
 	#region data
 	/// <summary>
-	/// A plain unit, a fresh one each call: power 2, hp 4, played onto the board and fighting the
-	/// units around it.
+	/// A plain unit, a fresh one each call: power 2, hp 3, played onto the board and fighting the
+	/// units around it. A fireball at its default power 3 kills it (TestRebirth); scripts that want
+	/// it to outlast a hit of 1 set hp 4 themselves (TestHypnosis).
 	/// </summary>
 	protected virtual ChessmanData defaultChessmanData()
 	{
@@ -413,7 +414,7 @@ public abstract class GamePlayTestScript : DCBase
 		data.atlas = "chessman atlas 0";
 		data.sprite = "chessman 0";
 		data.power = data.originalPower = 2;
-		data.hp = data.maxHp = 4;
+		data.hp = data.maxHp = 3;
 		data.components = new ChessmanComponentData[2];
 		data.components[0] = new ChessmanComponentData();
 		data.components[0].type = ChessmanComponent.Type.ChessmanAction;
