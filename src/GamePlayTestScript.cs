@@ -222,10 +222,12 @@ public abstract class GamePlayTestScript : DCBase
 			ChessmanData data = ResourceLoader.instance.getChessmanData(d.id);
 			if (!string.IsNullOrEmpty(d.customize))
 			{
-				// A script's unit has the components it is given, none when it gives none.
+				// A script's unit has the components it is given, none when it gives none; overwrite
+				// carries no id, so the unit keeps the one it was asked for, as ResourceLoader does.
 				ChessmanData custom = JsonData<ChessmanData>.convertFromJson(d.customize);
 				data = ChessmanData.overwrite(data, custom);
 				data.components = custom.components;
+				data.id = d.id;
 			}
 			Chessman c = ChessmanFactory.instance.createChessman(data, gm.bf.unitFolder, d.camp);
 			if (uc.tryAddUnit(c, d.point))
