@@ -54,8 +54,19 @@ public abstract class GamePlayTestScript : DCBase
 		resetDungeonHeroBehavior(null);
 	}
 
+	/// <summary>
+	/// Each script starts on an empty board, as the first does: the board left by the script
+	/// before is cleared once the hero is idle, before the script goes on.
+	/// </summary>
 	public void beforeTest()
 	{
+		StartCoroutine(coBeforeTest());
+	}
+
+	IEnumerator coBeforeTest()
+	{
+		yield return StartCoroutine(coWaitForState(Constants.HeroIdleEventName));
+		resetBattlefield();
 	}
 
 	public void leaveTest()
@@ -228,6 +239,8 @@ public abstract class GamePlayTestScript : DCBase
 				data = ChessmanData.overwrite(data, custom);
 				data.components = custom.components;
 				data.id = d.id;
+				// A power it is given is its own, not a change from the stored piece's.
+				if (custom.originalPower < 0 && custom.power >= 0) data.originalPower = custom.power;
 			}
 			Chessman c = ChessmanFactory.instance.createChessman(data, gm.bf.unitFolder, d.camp);
 			if (uc.tryAddUnit(c, d.point))

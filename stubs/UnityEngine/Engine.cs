@@ -104,7 +104,7 @@ namespace UnityEngine
 			return condition();
 		}
 
-		/// <summary>Destroys every object, forgets the scene and puts time back to zero.</summary>
+		/// <summary>Destroys every object, forgets the scene and puts time and the random numbers back to their start.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) destroyNow(go);
@@ -116,6 +116,7 @@ namespace UnityEngine
 			sceneName = null;
 			quitting = false;
 			Time.reset();
+			Random.seed = 0;
 		}
 
 		/// <summary>Whether the behaviour still runs a coroutine.</summary>
