@@ -61,7 +61,7 @@ public partial class GameServer
 			if (target == a) throw new Refusal("60303", "that is the player itself");
 			if (a.friends.Contains(target.displayId)) throw new Refusal("60305", "already friends");
 			if (target.friends.Count >= target.friendLimit) throw new Refusal("60304", "the player's friend list is full");
-			target.messages.Add(message(target, "RequestFriend", a, null, null));
+			target.messages.Add(message(target, "RequestFriend", a, "Friend request", "This player asks to be your friend."));
 			return null;
 		};
 
@@ -77,7 +77,7 @@ public partial class GameServer
 			a.friends.Add(sender.displayId);
 			sender.friends.Add(a.displayId);
 			request.Remove();
-			sender.messages.Add(message(sender, "FriendResponse", a, null, null));
+			sender.messages.Add(message(sender, "FriendResponse", a, "Friend request accepted", "This player is now your friend."));
 			return null;
 		};
 
