@@ -58,18 +58,16 @@ public class EventDelegate
 	}
 	public override int GetHashCode() { return callback != null ? callback.GetHashCode() : 0; }
 
+	// Runs the callbacks that the list holds when the call comes: one that a callback sets or adds waits for the next call.
 	public static void Execute(List<EventDelegate> list)
 	{
 		if (list == null) return;
-		for (int i = 0; i < list.Count;)
+		foreach (EventDelegate del in list.ToArray())
 		{
-			EventDelegate del = list[i];
-			if (del == null) { list.RemoveAt(i); continue; }
+			if (del == null) { list.Remove(null); continue; }
+			if (!list.Contains(del)) continue;
 			del.Execute();
-			if (i >= list.Count) break;
-			if (list[i] != del) continue;
-			if (del.oneShot) { list.RemoveAt(i); continue; }
-			i++;
+			if (del.oneShot) list.Remove(del);
 		}
 	}
 

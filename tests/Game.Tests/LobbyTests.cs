@@ -215,6 +215,16 @@ public class LobbyTests : IDisposable
 		untilShown("\"Stamina 2\"");
 		tap(Pages + "sub missions/list/rows/row0");
 		untilShown("\"Stranger\"");
+		tap("Lobby/topFrame/titleBar/button");
+		Engine.RunFor(1);
+		Assert.True(LobbyManager.instance.getCurrentPage() is PageSubMissions && !Device.Screenshot().Contains("\"Stranger\""));
+		untilShown("\"Stamina 2\"");
+		tap("Lobby/topFrame/titleBar/button");
+		until(() => LobbyManager.instance.getCurrentPage() is PageMissions);
+		tap(Pages + "missions/list/rows/row1");
+		untilShown("\"Stamina 2\"");
+		tap(Pages + "sub missions/list/rows/row0");
+		untilShown("\"Stranger\"");
 		tap(Pages + "sub missions/companions/rows/row0");
 
 		until(() => Device.Find("Game/ui/dialogController/largeDialog(Clone)/button0") != null);
