@@ -245,6 +245,7 @@ public class LobbyTests : IDisposable
 		Assert.Equal("You got 10 EXP, 100 coins and 0 gems.", text(top + "messageLabel"));
 		Assert.Null(DCIo.instance.readPersistentData<BattlefieldData>("d_2"));
 		Assert.Equal("1,400", text("Lobby/topFrame/coinLabel"));
+		Assert.Equal(new[] { "1_1" }, player._achievement.mission[0].passed);
 		tap(top + "button0");
 		untilTop("Not now");
 		tap(top + "button0");

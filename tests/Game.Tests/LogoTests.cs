@@ -200,7 +200,10 @@ public class LogoTests : IDisposable
 		}
 		foreach (AssetBundleData.BundleInfo file in DownloadPostman.instance.getAssetBundleInfo().dictionary.Values)
 		{
-			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, file.filePathName)), file.filePathName);
+			string path = Path.Combine(Application.persistentDataPath, file.filePathName);
+			Assert.True(File.Exists(path), file.filePathName);
+			// A bundle is kept as it comes; any other file comes packed and is kept unpacked, as the server has it.
+			if (!file.isAssetBundle) Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "files", file.fileName)), File.ReadAllText(path));
 		}
 	}
 

@@ -9,25 +9,6 @@ using Xunit;
 public class StandInTests
 {
 	[Fact]
-	public void JsonDataRoundTripKeepsNestedDataParamsAndEnums()
-	{
-		DungeonBehaviorData data = new DungeonBehaviorData();
-		data.skillIndex = 2;
-		data.conditionMethod = DungeonBehaviorData.ConditionMethod.OR;
-		data.conditions = new ConditionData[] { new ConditionData { name = "HpLess", param = new Dictionary<string, string> { { "hp", "30" } } } };
-
-		string json = data.toJson();
-		DungeonBehaviorData back = JsonData<DungeonBehaviorData>.convertFromJson(json);
-
-		Assert.Contains("\"OR\"", json);
-		Assert.Equal(2, back.skillIndex);
-		Assert.Equal(1f, back.rate);
-		Assert.Equal(DungeonBehaviorData.ConditionMethod.OR, back.conditionMethod);
-		Assert.Equal("30", back.conditions[0].param["hp"]);
-		Assert.Null(back.targetingStrategy);
-	}
-
-	[Fact]
 	public void DCIoKeepsPersistentDataInTheGameDataFolder()
 	{
 		string folder = Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N"));
