@@ -287,7 +287,7 @@ public class LobbyTests : IDisposable
 		tap("Lobby/bottomFrame/chesspieces");
 		untilShown("\"Special smelt\"");
 		tap(Pages + "mid chesspiece/list/rows/row0");
-		untilShown("\"17/50\"");
+		untilShown("\"18/50\"");
 
 		tap(Pages + "box/sortButton");
 		untilTop("Newest");
@@ -331,7 +331,7 @@ public class LobbyTests : IDisposable
 		until(() => LobbyManager.instance.detailPanel.isOpen());
 		Assert.Equal("Champion", text("Lobby/detailPanel/nameLabel"));
 		Assert.DoesNotContain(player._box.vChesspieces, p => p.chessId == "6" || p.chessId == "74");
-		Assert.Equal(16, player._box.vChesspieces.Length);
+		Assert.Equal(17, player._box.vChesspieces.Length);
 		tap("Lobby/detailPanel/backButtonSprite");
 		tap("Lobby/topFrame/titleBar/button");
 		until(() => LobbyManager.instance.getCurrentPage() is PageMidChesspiece);
@@ -346,17 +346,17 @@ public class LobbyTests : IDisposable
 			if (BoxData.isChesspieceInTeam(player._box, piece.getChessData()._id)) inTeam = pathOf(piece.transform);
 			else free.Add(pathOf(piece.transform));
 		}
-		Assert.Equal(5, free.Count);
+		Assert.Equal(6, free.Count);
 		tap(inTeam);
 		Assert.False(Device.Find(Pages + "smelt/smeltButton").GetComponent<UIButton>().isEnabled);
-		foreach (string piece in free) tap(piece);
-		Assert.Equal("120", text(Pages + "smelt/costLabel"));
+		foreach (string piece in free.Take(5)) tap(piece);
+		Assert.Equal("80", text(Pages + "smelt/costLabel"));
 		tap(Pages + "smelt/smeltButton");
-		untilTop("Cost: 120 coins");
+		untilTop("Cost: 80 coins");
 		tap(top + "button0");
 		until(() => LobbyManager.instance.detailPanel.isOpen());
-		Assert.Equal(12, player._box.vChesspieces.Length);
-		Assert.Equal(980, player.coin);
+		Assert.Equal(13, player._box.vChesspieces.Length);
+		Assert.Equal(1020, player.coin);
 		tap("Lobby/detailPanel/backButtonSprite");
 		tap("Lobby/topFrame/titleBar/button");
 		until(() => LobbyManager.instance.getCurrentPage() is PageMidChesspiece);
@@ -368,7 +368,7 @@ public class LobbyTests : IDisposable
 		tap(top + "button0");
 		Engine.RunFor(1);
 		Assert.False(dialogs.isShowingAnyDialog() && Device.Find(Connection + "messageLabel") != null);
-		Assert.Equal(980, player.coin);
+		Assert.Equal(1020, player.coin);
 	}
 
 	[Fact]
@@ -559,7 +559,28 @@ public class LobbyTests : IDisposable
 		tap(top + "button0");
 
 		tap(Pages + "tutorial menu/list/rows/row0");
+		untilTop("Choose five pieces and smelt them.");
+		tap(top + "button0");
+		until(() => Device.Find(Pages + "smelt/list/rows/row0/piece0") != null);
+		List<string> others = new List<string>();
+		string recruit = null;
+		foreach (DisplayChessman piece in Device.Find(Pages + "smelt/list/rows").GetComponentsInChildren<DisplayChessman>())
+		{
+			if (piece.getChessData() == null || BoxData.isChesspieceInTeam(player._box, piece.getChessData()._id)) continue;
+			if (piece.getChessData().chessId == "15") recruit = pathOf(piece.transform);
+			else others.Add(pathOf(piece.transform));
+		}
+		foreach (string piece in others.Take(5)) tap(piece);
+		tap(Pages + "smelt/smeltButton");
+		untilTop("Put the piece the guide shows into the smelt.");
+		tap(top + "button0");
+		tap(others[0]);
+		tap(recruit);
+		tap(Pages + "smelt/smeltButton");
+		untilTop("Cost: ");
+		tap(top + "button0");
 		untilTop("you got 5 gems and 100 coins");
+		Assert.DoesNotContain(player._box.vChesspieces, p => p.chessId == "15");
 		tap(top + "button0");
 		untilTop("You have finished the tutorial.");
 		tap(top + "button0");

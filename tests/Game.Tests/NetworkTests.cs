@@ -53,7 +53,7 @@ public class NetworkTests : IDisposable
 		PlayerData smelted = null;
 		BoxPostman.instance.smeltChesspiece(new List<BoxData.ChessData>(box.vChesspieces).GetRange(1, 5), p => smelted = p, GameWorld.fail);
 		GameWorld.waitFor(() => smelted != null);
-		Assert.Equal(13, smelted._box.vChesspieces.Length);
+		Assert.Equal(14, smelted._box.vChesspieces.Length);
 		Assert.Equal(1000 - 5 * 5, smelted.coin);
 
 		List<BoxData.ChessData> recipe = new List<BoxData.ChessData> {
