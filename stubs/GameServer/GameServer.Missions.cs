@@ -33,7 +33,10 @@ public partial class GameServer
 			dungeon["heroLeaderList"] = leaders;
 			dungeon["heroChessmanList"] = new JArray(team["member"].Select(m => (string)m["chessId"]));
 
-			a.player["lastStamina"] = Math.Max(0f, stamina(a) - (int)mission["stamina"]);
+			// The stamina the client shows and pays: an event running now may set it in its "outer".
+			JToken ev = group["events"]?.FirstOrDefault(e => (DateTime)e["startDate"] <= now && now <= (DateTime)e["endDate"]);
+			JToken cost = ev?["subMissions"]?[missionId]?["outer"]?["stamina"] ?? mission["stamina"];
+			a.player["lastStamina"] = Math.Max(0f, stamina(a) - (int)cost);
 			a.player["lastPlayTime"] = now;
 			record(a, type, groupId, missionId, "played");
 

@@ -96,10 +96,11 @@ public class LobbyTests : IDisposable
 
 	#region the way in
 
-	/// <summary>A new player, past the tutorial menu's steps.</summary>
+	/// <summary>A new player, past the tutorial menu's steps, on a device that showed the puzzle tip.</summary>
 	void logIn()
 	{
 		world.logIn();
+		PlayerPrefs.SetInt("has shown puzzle tip", 1);
 		for (int i = 2; i < 5; i++)
 		{
 			bool done = false;
@@ -252,6 +253,38 @@ public class LobbyTests : IDisposable
 		untilShown("The invitation was sent.");
 		tap(Connection + "button0");
 		until(() => LobbyManager.instance.getCurrentPage() is PageMissions && !dialogs.isShowingAnyDialog());
+	}
+
+	[Fact]
+	public void TheSwitchStepsThroughTheKindsToAPuzzleThatStartsWithoutACompanionOrARedraw()
+	{
+		enterLobby();
+		closeNews();
+		tap("Lobby/bottomFrame/dungeon");
+		untilShown("\"First steps\"");
+		foreach (string title in new[] { "Special missions", "Training", "Puzzles" })
+		{
+			tap(Pages + "missions/nextMissionButton");
+			until(() => text("Lobby/topFrame/titleBar/label") == title);
+			Engine.RunFor(1);
+			if (title == "Training")
+			{
+				untilTop("Practise without spending rewards.");
+				tap(top + "button0");
+			}
+		}
+		Assert.Equal("Missions", text(Pages + "missions/nextMissionLabel"));
+		tap(Pages + "missions/list/rows/row0");
+		untilShown("\"The first puzzle\"");
+		tap(Pages + "sub missions/list/rows/row0");
+
+		const string Large = "Game/ui/dialogController/largeDialog(Clone)/";
+		until(() => Device.Find(Large + "button0") != null);
+		Assert.Equal("Solve the puzzle with this hand. No redraw.", Device.Find(Large + "messageLabel").GetComponent<UILabel>().text);
+		Assert.Null(Device.Find(Large + "button1"));
+		BattlefieldData saved = DCIo.instance.readPersistentData<BattlefieldData>("d_2");
+		Assert.Equal(MissionPostman.MissionType.puzzle, saved.missionType);
+		Assert.Null(saved.stranger);
 	}
 
 	[Fact]
