@@ -48,7 +48,7 @@ public static class Prefabs
 		Resources.Provide("Prefab/castle", castle);
 		Resources.Provide("Prefab/flag", flag);
 		Resources.Provide("Prefab/number", () => SceneKit.add<GamePlayNumber>(null, "number").gameObject);
-		Resources.Provide("Prefab/chest", () => SceneKit.add<Chest>(null, "chest").gameObject);
+		Resources.Provide("Prefab/chest", () => { GameObject go = SceneKit.add<Chest>(null, "chest").gameObject; go.AddComponent<UISprite>().spriteName = "chest"; return go; });
 		Resources.Provide("Prefab/chest light", () => SceneKit.add<ChestLight>(null, "chest light").gameObject);
 		Resources.Provide("Prefab/chest explosion", () => SceneKit.add<ChestExplosion>(null, "chest explosion").gameObject);
 		Resources.ProvideFolder("Prefab/Effect", effect);
