@@ -236,6 +236,8 @@ public class LobbyTests : IDisposable
 		until(() => Device.Find("Game/ui/dialogController/mediumDialog(Clone)/button0") != null);
 		tap("Game/ui/dialogController/mediumDialog(Clone)/button0");
 		Engine.RunFor(1);
+		GamePlayManager.instance.dungeonData.dropChest[0].got = true;
+		GamePlayManager.instance.dungeonData.specialChest[0].got = true;
 		GamePlayManager.instance.dungeon.campHp = 0;
 		GamePlayManager.instance.checkCampHp();
 		until(() => Device.Find("Game/ui/dialogController/mediumDialog(Clone)/button0") != null);
@@ -246,6 +248,10 @@ public class LobbyTests : IDisposable
 		Assert.Null(DCIo.instance.readPersistentData<BattlefieldData>("d_2"));
 		Assert.Equal("1,400", text("Lobby/topFrame/coinLabel"));
 		Assert.Equal(new[] { "1_1" }, player._achievement.mission[0].passed);
+		tap(top + "button0");
+		untilTop("Chest");
+		Assert.Equal(new[] { "12", "148" }, dialogs.dialogs.Last().dialog.GetComponentsInChildren<DisplayChessman>().Select(c => c.getChessmanData().id));
+		Assert.Equal(new[] { "12", "148" }, player._box.vChesspieces.Skip(18).Select(p => p.chessId));
 		tap(top + "button0");
 		untilTop("Not now");
 		tap(top + "button0");
