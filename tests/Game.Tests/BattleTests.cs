@@ -39,13 +39,7 @@ public class BattleTests : IDisposable
 
 	static void until(Func<bool> done)
 	{
-		DateTime end = DateTime.UtcNow.AddSeconds(20);
-		while (!done() && DateTime.UtcNow < end)
-		{
-			Engine.Frame();
-			System.Threading.Thread.Sleep(1);
-		}
-		Assert.True(done(), "not so in time; the screen:\n" + Device.Screenshot());
+		GameWorld.waitFor(done, 20);
 	}
 
 	static bool idle

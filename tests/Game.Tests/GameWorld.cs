@@ -52,15 +52,15 @@ public class GameWorld : IDisposable
 	}
 
 	/// <summary>Runs frames until done holds; replies come over real HTTP, so real time bounds the wait.</summary>
-	public static void waitFor(Func<bool> done)
+	public static void waitFor(Func<bool> done, int seconds = 30)
 	{
-		DateTime end = DateTime.UtcNow.AddSeconds(30);
+		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
 		while (!done() && DateTime.UtcNow < end)
 		{
 			Engine.Frame();
 			Thread.Sleep(1);
 		}
-		Assert.True(done(), "no reply in time");
+		Assert.True(done(), "not so in time; the screen:\n" + Device.Screenshot());
 	}
 
 	public static void fail(ServerConnection.ErrorCode errorCode, string code, string errorMessage)

@@ -33,13 +33,7 @@ public class LobbyTests : IDisposable
 
 	static void until(Func<bool> done)
 	{
-		DateTime end = DateTime.UtcNow.AddSeconds(10);
-		while (!done() && DateTime.UtcNow < end)
-		{
-			Engine.Frame();
-			System.Threading.Thread.Sleep(1);
-		}
-		Assert.True(done(), "not so in time; the screen:\n" + Device.Screenshot());
+		GameWorld.waitFor(done, 10);
 	}
 
 	/// <summary>Runs the game until the screen shows the text, as a label's or a sprite's.</summary>
