@@ -484,13 +484,12 @@ public class ConditionManager : DCScriptBase
             int diff = i - lastIndex;
             if (diff > 1)
             {
-                // The merged run is appended at the end of the list, not put back in place, and i
-                // is moved by the change in size.
+                // The merged run is put back in place, and i is moved by the change in size.
                 var range = list.GetRange(lastIndex, diff);
                 i -= range.Count;
                 list.RemoveRange(lastIndex, diff);
                 range = range[0].mergeSameWeight(range);
-                list.AddRange(range);
+                list.InsertRange(lastIndex, range);
                 i += range.Count;
             }
             lastIndex = i;
