@@ -167,8 +167,7 @@ public class DCPlayer : DCBase {
       	int needMoveCount = 0;
         int finishedMoveCount = 0;
 
-        // Empty hand slots are skipped, so with an empty hand no callback ever runs and done is
-        // never called.
+        // Empty hand slots are skipped; with an empty hand the redraw goes on after the loop.
         yield return new WaitForSeconds(0.2f);
         for (int i = 0; i < 4; i++)
         {
@@ -196,6 +195,19 @@ public class DCPlayer : DCBase {
             		}
             	}, animDuration, animDelat * needMoveCount);
             	needMoveCount++;
+            }
+        }
+
+        if (needMoveCount == 0)
+        {
+            if (verify)
+            {
+                _done = done;
+                didMoveBackChessman(gm, customizeShuffle, verifyHand);
+            }
+            else
+            {
+                didMoveBackChessman(gm, customizeShuffle, done);
             }
         }
 	}
@@ -734,6 +746,11 @@ public class DCPlayer : DCBase {
         if (leaderData == null || leaderData.Count == 0) return;
 
 		_leader = new List<Chessman>(leaderData.Count);
+		_leaderPlayedInTurn = new bool[leaderData.Count];
+		for (int i = 0; i < _leaderPlayedInTurn.Length; ++i)
+		{
+			_leaderPlayedInTurn[i] = true;
+		}
         for (int i = 0; i < leaderData.Count; ++i)
         {
             Chessman c = ChessmanFactory.instance.createChessman(leaderData[i], parent, camp);
