@@ -4,13 +4,13 @@ public class DCUtility
 {
     public static int RandomRange(int min, int max)
     {
-        UnityEngine.Random.seed = (int)System.DateTime.Now.Ticks;
+        UnityEngine.Random.seed = (int)System.DateTime.Now.Ticks ^ UnityEngine.Random.Range(int.MinValue, int.MaxValue);
         return UnityEngine.Random.Range(min, max);
     }
 
     public static float RandomRange(float min, float max)
     {
-        UnityEngine.Random.seed = (int)System.DateTime.Now.Ticks;
+        UnityEngine.Random.seed = (int)System.DateTime.Now.Ticks ^ UnityEngine.Random.Range(int.MinValue, int.MaxValue);
         return UnityEngine.Random.Range(min, max);
     }
 
