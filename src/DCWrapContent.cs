@@ -184,6 +184,10 @@ public class DCWrapContent : DCBase
                 if (!UICamera.IsPressed(t.gameObject))
                     NGUITools.SetActiveSelf(t.gameObject, distance > cleanTop && distance < cleanBottom);
             }
+            else
+            {
+                NGUITools.SetActiveSelf(t.gameObject, true);
+            }
 
             // updateItem receives the pool slot i and the data row rowIndex; callers should bind
             // data by rowIndex.
