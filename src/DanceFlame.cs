@@ -40,6 +40,7 @@ public class DanceFlame : ChessmanComponent, IDidEnterBattlefield
         if (e.type == ChessmanComponent.Type.DidEnterBattlefield && c == this._chessman)
         {
             List<Chessman> cList = gm.bf.unitController.getChessmanList(UnitController.CapabilityFilterLevel.ImmuneLeaderSkill);
+            cList = cList.FindAll(x => x == c || x.hp > 0f);
             // The filtered list holds more than one unit, so the random pick below will find one
             // other than c.
             if (cList.Count > 1)
