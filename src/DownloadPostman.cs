@@ -264,7 +264,11 @@ public class DownloadPostman {
     /// </summary>
     public Dictionary<string, string> getKeptStringDictionary () {
         string localJson = DCIo.instance.readPersistentString ("d_4");
-        return localJson == null ? null : JsonData<StringVersionData>.convertFromJson (decrypt (localJson)).dictionary;
+        try {
+            return localJson == null ? null : JsonData<StringVersionData>.convertFromJson (decrypt (localJson)).dictionary;
+        } catch (Exception) {
+            return null;
+        }
     }
 
     /// <summary>
@@ -278,8 +282,8 @@ public class DownloadPostman {
         if (localJson == null) {
             currentVersion = -1;
         } else {
-            localJson = decrypt (localJson);
             try {
+                localJson = decrypt (localJson);
                 localVersion = JsonData<StringVersionData>.convertFromJson (localJson);
                 currentVersion = localVersion.version;
             } catch (Exception e) {
@@ -300,14 +304,14 @@ public class DownloadPostman {
                 if (string.IsNullOrEmpty (responseString)) {
                     // Use local dictionary
                     this._versionData = localVersion;
-                    DCLocalization.instance.setDownloadDictionary (_versionData.dictionary);
+                    if (_versionData != null)
+                        DCLocalization.instance.setDownloadDictionary (_versionData.dictionary);
                     onSuccess ();
                 } else {
-                    // Decrypt
-                    string secretJson = decrypt (responseString);
-
                     // Have update
                     try {
+                        // Decrypt
+                        string secretJson = decrypt (responseString);
                         this._versionData = JsonData<StringVersionData>.convertFromJson (secretJson);
                         DCLocalization.instance.setDownloadDictionary (_versionData.dictionary);
                         DCIo.instance.writePersistentString ("d_4", responseString);
@@ -317,7 +321,8 @@ public class DownloadPostman {
                         Debug.LogError ("[DownloadPostman][checkStringDictionaryVersion] Parsing json failed");
                         Debug.LogError (e.Message);
                         this._versionData = localVersion;
-                        DCLocalization.instance.setDownloadDictionary (_versionData.dictionary);
+                        if (_versionData != null)
+                            DCLocalization.instance.setDownloadDictionary (_versionData.dictionary);
                         onSuccess ();
                     }
                 }
@@ -339,8 +344,8 @@ public class DownloadPostman {
         if (localJson == null) {
             currentVersion = -1;
         } else {
-            localJson = decrypt (localJson);
             try {
+                localJson = decrypt (localJson);
                 clientData = JsonData<EnchantmentVersionData>.convertFromJson (localJson);
                 currentVersion = clientData.version;
             } catch (Exception e) {
@@ -362,11 +367,10 @@ public class DownloadPostman {
                     this._enchantmentVersionData = clientData;
                     onSuccess.Invoke ();
                 } else {
-                    // Decrypt
-                    string secretJson = decrypt (responseString);
-
                     // Have update
                     try {
+                        // Decrypt
+                        string secretJson = decrypt (responseString);
                         this._enchantmentVersionData = JsonData<EnchantmentVersionData>.convertFromJson (secretJson);
                         DCIo.instance.writePersistentString ("d_8", responseString);
                         Debug.Log ("[DownloadPostman][checkEnchantmentVersion] Update local enchantment data success. " + this._enchantmentVersionData.version);
@@ -407,8 +411,8 @@ public class DownloadPostman {
         if (localJson == null) {
             currentClientGuideVersion = -1;
         } else {
-            localJson = decrypt (localJson);
             try {
+                localJson = decrypt (localJson);
                 clientData = JsonData<SmeltVersionData>.convertFromJson (localJson);
                 currentClientGuideVersion = clientData.version;
             } catch (System.Exception e) {
@@ -431,11 +435,10 @@ public class DownloadPostman {
                     this._smeltVersionData = clientData;
                     onSuccess.Invoke ();
                 } else {
-                    // Decrypt
-                    string secretJson = decrypt (responseString);
-
                     // Have update
                     try {
+                        // Decrypt
+                        string secretJson = decrypt (responseString);
                         this._smeltVersionData = JsonData<SmeltVersionData>.convertFromJson (secretJson);
                         DCIo.instance.writePersistentString ("d_5", responseString);
                         Debug.Log ("[DownloadPostman][checkSmeltVersion] Update local smelt data success. " + this._smeltVersionData.version);

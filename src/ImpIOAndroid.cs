@@ -57,11 +57,10 @@ public class ImpIOAndroid : IIO
         {
             // load file as byte data
             string enc = File.ReadAllText( fullpath );
-            // decrypt
-            string dec = decrypt( enc );
-            // covert it from json string
+            // decrypt and covert it from json string
             try
             {
+                string dec = decrypt( enc );
                 return JsonData<T>.convertFromJson( dec );
             }
             catch( Exception err )
@@ -86,7 +85,15 @@ public class ImpIOAndroid : IIO
             // load file as byte data
             string enc = File.ReadAllText( fullpath );
             // decrypt
-            return decrypt( enc );
+            try
+            {
+                return decrypt( enc );
+            }
+            catch( Exception err )
+            {
+                Debug.LogError( "[DCIo][readPersistentString] Decrypting failed. " + err.Message );
+            }
+            return null;
         }
         else
         {

@@ -42,11 +42,10 @@ public class ImpIOWeb : IIO
         {
             // load file as byte data
             string enc = PlayerPrefs.GetString( key );
-            // decrypt
-            string dec = decrypt( enc );
-            // covert it from json string
+            // decrypt and covert it from json string
             try
             {
+                string dec = decrypt( enc );
                 return JsonData<T>.convertFromJson( dec );
             }
             catch( Exception err )
@@ -71,7 +70,15 @@ public class ImpIOWeb : IIO
             // load file as byte data
             string enc = PlayerPrefs.GetString( key );
             // decrypt
-            return decrypt( enc );
+            try
+            {
+                return decrypt( enc );
+            }
+            catch( Exception err )
+            {
+                Debug.LogError( "[DCIo][readPersistentString] Decrypting failed. " + err.Message );
+            }
+            return null;
         }
         else
         {
