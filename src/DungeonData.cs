@@ -67,7 +67,7 @@ public class DungeonData : JsonData<DungeonData> {
 			if (Int32.TryParse(chestId, out dropTurn)){
 				return dropTurn ;
 			}else{
-				return dropTurn ;
+				return -1 ;
 			}
 		}
 	}
