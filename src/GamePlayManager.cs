@@ -252,7 +252,7 @@ public class GamePlayManager : DCBase {
 			_turnFsm.changeStateToNil();
 			_fsm.changeState("heroWin");
 			gameIsOnGoing = false;
-		} else {
+		} else if (gameIsOnGoing) {
 			gameIsOnGoing = true;
 		}
 		return gameIsOnGoing;
