@@ -55,8 +55,8 @@ public class HighTide : ChessmanComponent, IDidEnterBattlefield {
 		ResourceLoader rl = ResourceLoader.instance;
 		Chessman c = _chessman;
 
-		// Cells come from two sources, so the same point can appear twice when a tagged unit
-		// stands next to this unit.
+		// Cells come from two sources; a point already found around this unit is not added again
+		// when a tagged unit stands next to this unit.
 		EnchantmentData data = rl.getEnchantmentData(enchantmentId);
 		List<Vector3> validPoints = gm.bf.enchantmentController.getValidPointAround(c.point, data, false);
 		if(validPoints == null){
@@ -67,7 +67,7 @@ public class HighTide : ChessmanComponent, IDidEnterBattlefield {
 		List<Vector3> tagPoints = new List<Vector3>();
 		if(units != null){
 			for(int i = units.Count - 1; i >= 0; --i){
-				if(units[i].hasTag(tagName) && gm.bf.enchantmentController.canPlaceOn(data, units[i].point)){
+				if(units[i].hasTag(tagName) && gm.bf.enchantmentController.canPlaceOn(data, units[i].point) && !validPoints.Contains(units[i].point)){
 					tagPoints.Add(units[i].point);
 				}
 			}
