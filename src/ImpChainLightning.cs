@@ -110,8 +110,8 @@ public class ImpChainLightning : ComponentImplement {
         while (used.Count > 0) {
             Vector3 point = used.Pop();
             result.Add(point);
-            // Neighbours are looked up around fromPoint, not around the popped point.
-            List<Chessman> cs = getNearTargetsByPoint(gm, fromPoint);
+            // Neighbours are looked up around the popped point.
+            List<Chessman> cs = getNearTargetsByPoint(gm, point);
             for (int i = 0; i < cs.Count; i++) {
                 if (result.Contains(cs[i].point) == false && used.Contains(cs[i].point) == false) {
                     used.Push(cs[i].point);
