@@ -50,7 +50,7 @@ public class ImpMerryXmas : ComponentImplement
     {
         // The {num} placeholder shows the number of summon slots, not the number of units that
         // will actually land.
-        return DCLocalization.instance.Get("battleinfo_merry_xmas_desc").Replace("{num}", summonData.Length.ToString());
+        return DCLocalization.instance.Get("battleinfo_merry_xmas_desc").Replace("{num}", (summonData == null ? 0 : summonData.Length).ToString());
     }
 
     override public string getIconSpriteName()
@@ -110,7 +110,7 @@ public class ImpMerryXmas : ComponentImplement
         ChessmanData unitData = null;
         // Slots resolve one after another, and each summon finishes before the next query, so two
         // units never receive the same cell.
-        for (int i = 0; i < summonData.Length; i++)
+        for (int i = 0; summonData != null && i < summonData.Length; i++)
         {
             if (summonData[i] == null) { continue; }
 
