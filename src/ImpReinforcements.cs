@@ -110,7 +110,7 @@ public class ImpReinforcements : ComponentImplement
         ChessmanData unitData = null;
         // Summons run in sequence, each waiting for the previous one, so empty cells are
         // re-queried after every placement.
-        for (int i = 0; i < summonData.Length; i++)
+        for (int i = 0; summonData != null && i < summonData.Length; i++)
         {
             if (summonData[i] == null) { continue; }
 
