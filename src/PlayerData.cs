@@ -41,7 +41,7 @@ public class PlayerData : JsonData<PlayerData>
     public static int toNumberDisplayId( string displayId )
     {
         int res = -1;
-        if (int.TryParse(displayId, out res))
+        if (int.TryParse(displayId, System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentCulture, out res))
         {
             return res;
         }
@@ -135,7 +135,7 @@ public class PlayerData : JsonData<PlayerData>
     private void applyLocalBoxFavor()
     {
         BoxFavorData mData = DCIo.instance.readPersistentData<BoxFavorData>( "d_6" ) as BoxFavorData;
-        if ( mData != null&&mData.isChanged == true ) {
+        if ( mData != null&&mData.isChanged == true && _box.vChesspieces != null ) {
 			string [] favors = mData.favorChesspieces;
 			if(favors==null) {
 				favors=new string[0];
