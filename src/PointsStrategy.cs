@@ -62,7 +62,7 @@ public class PointsStrategy : FooStrategy
 	{
 		targetPoint = Vector3.zero;
 
-		if (targetChessman == null || action == null)
+		if (targetChessman == null || action == null || points == null)
 		{
 			return false;
 		}
