@@ -109,9 +109,9 @@ public class SacrificeOrAccumulate : SacrificeOrContend
 			}
 		}
 		
-		// Below the threshold the player must pick sacrifices. At or above it, the placement
-		// squares are shown directly.
-		if (spSum < baseSp)
+		// The Dungeon side, or a hero below the threshold, must pick sacrifices. Otherwise the
+		// placement squares are shown directly.
+		if (_chessman.camp == DCPlayer.Camp.Dungeon || spSum < baseSp)
 		{
 			if (hasEnoughAllies())
 			{
