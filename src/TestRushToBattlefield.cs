@@ -149,6 +149,7 @@ public class TestRushToBattlefield : GamePlayTestScript {
 	 * Test Leader Rush action
 	 *************************************/
 	protected IEnumerator testRush1(){
+		resetBattlefield(null);
 		Vector3 targetPoint = new Vector3(0,0);
 
 		ChessmanData leaderData = getTestLeaderData(6,6);
