@@ -271,6 +271,9 @@ public class BattleTests : IDisposable
 		gm.checkCampHp();
 		until(() => Device.Find(Medium + "button0") != null);
 		Assert.Equal("heroLose", gm.fsm.currentStateName);
+		// The turn that was going on ends after the result: no next turn starts over it.
+		gm.endTurn();
+		Assert.Equal("heroLose", gm.fsm.currentStateName);
 		Assert.Equal(BattlefieldData.BattleStatus.Lose, saved.status);
 		tap(Medium + "button0");
 		until(() => LobbyManager.instance != null);
@@ -321,6 +324,14 @@ public class BattleTests : IDisposable
 		pass();
 		Assert.Equal(gm.dungeonGraveyardStack.transform, chronic.transform.parent);
 		Assert.Equal(acuteHp - 1, acute.hp);
+	}
+
+	[Fact]
+	public void AMascotStaysOutOfTheSkillsReachWhenTwoLowerFiltersOfOneWeightMerge()
+	{
+		play(d => d.startPoints[3].customize = "{\"conditions\":[{\"name\":\"Mascot\"},{\"name\":\"ImmuneLeaderSkill\"},{\"name\":\"ImmuneLeaderSkill\"}]}");
+		Assert.DoesNotContain(unitAt(0, 4), gm.bf.unitController.getChessmanList(UnitController.CapabilityFilterLevel.ImmuneLeaderSkill));
+		Assert.Contains(unitAt(0, 4), gm.bf.unitController.getChessmanList(UnitController.CapabilityFilterLevel.All));
 	}
 
 	[Fact]

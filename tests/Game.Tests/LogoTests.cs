@@ -188,11 +188,15 @@ public class LogoTests : IDisposable
 	public void aLoginFetchesAndDownloadsWhatTheGameKeepsThenGoesToTheLobbyOnce()
 	{
 		world.createAccount();
+		// Kept data files cut short, inside or on the disk, are fetched again.
+		DCIo.instance.writePersistentString("d_4", "cut short");
+		foreach (string kept in new[] { "d_5", "d_8" }) File.WriteAllText(Path.Combine(Application.persistentDataPath, DCIo.instance.toPrivacy(kept)), "cut short");
 		start();
 		click("Logo/clickHandler");
 		GameWorld.waitFor(() => routes.Count > 0);
 		Engine.RunFor(2f);
 		Assert.Equal(new[] { "lobby" }, routes);
+		Assert.NotNull(DownloadPostman.instance.getKeptStringDictionary());
 		Assert.NotNull(PlayerPostman.instance.playerData);
 		foreach (string kept in new[] { "d_3", "d_4", "d_5", "d_6", "d_7", "d_8" })
 		{
