@@ -23,7 +23,7 @@ public class ChessmanFactory : DCScriptBase
 			{
 				// Created through ScriptableObject.CreateInstance rather than the public
 				// constructor, so the instance is managed by Unity.
-				mInstance = ScriptableObject.CreateInstance<ChessmanFactory>() as ChessmanFactory;
+				mInstance = ScriptableObject.CreateInstance<ChessmanFactory>();
 			}
 			return mInstance;
 		}

@@ -65,7 +65,7 @@ public class DetailRenderer
         GameObject star = new GameObject("star icon");
         star.transform.parent = starTable.transform;
         star.transform.localScale = Vector3.one;
-        UISprite s = star.AddComponent<UISprite>() as UISprite;
+        UISprite s = star.AddComponent<UISprite>();
         s.atlas = atlas;
         s.spriteName = "rarity star";
         s.depth = 1;
@@ -235,7 +235,7 @@ public class DetailRenderer
         GameObject go = new GameObject(index.ToString());
         go.transform.parent = parent;
         go.transform.localScale = Vector3.one;
-        UISprite bg = go.AddComponent<UISprite>() as UISprite;
+        UISprite bg = go.AddComponent<UISprite>();
         bg.atlas = rl.getAtlas("Atlas/Common/common atlas");
         bg.spriteName = "skill background";
         bg.MakePixelPerfect();
@@ -244,7 +244,7 @@ public class DetailRenderer
         GameObject icon = new GameObject("skill icon");
         icon.transform.parent = go.transform;
         icon.transform.localScale = Vector3.one;
-        UISprite iconSprite = icon.AddComponent<UISprite>() as UISprite;
+        UISprite iconSprite = icon.AddComponent<UISprite>();
         iconSprite.atlas = rl.getAtlas("Atlas/ComponentIcon/component atlas");
         iconSprite.spriteName = spriteName;
         iconSprite.depth = 1;
@@ -253,7 +253,7 @@ public class DetailRenderer
         GameObject border = new GameObject("border");
         border.transform.parent = go.transform;
         border.transform.localScale = Vector3.one;
-        UISprite borderSprite = border.AddComponent<UISprite>() as UISprite;
+        UISprite borderSprite = border.AddComponent<UISprite>();
         borderSprite.atlas = bg.atlas;
 
         switch (action.skillType())
@@ -305,7 +305,7 @@ public class DetailRenderer
         GameObject go = new GameObject(index.ToString());
         go.transform.parent = parent;
         go.transform.localScale = Vector3.one;
-        UILabel skillDesLabel = go.AddComponent<UILabel>() as UILabel;
+        UILabel skillDesLabel = go.AddComponent<UILabel>();
         skillDesLabel.bitmapFont = ResourceLoader.instance.getFont("L10n/Common/tt LiHei Pro 30");
         // Encoding is turned off, so bracketed markup in localized text is shown literally.
         skillDesLabel.supportEncoding = false;

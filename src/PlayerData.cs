@@ -134,7 +134,7 @@ public class PlayerData : JsonData<PlayerData>
     
     private void applyLocalBoxFavor()
     {
-        BoxFavorData mData = DCIo.instance.readPersistentData<BoxFavorData>( "d_6" ) as BoxFavorData;
+        BoxFavorData mData = DCIo.instance.readPersistentData<BoxFavorData>( "d_6" );
         if ( mData != null&&mData.isChanged == true && _box.vChesspieces != null ) {
 			string [] favors = mData.favorChesspieces;
 			if(favors==null) {
