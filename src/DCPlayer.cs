@@ -162,7 +162,7 @@ public class DCPlayer : DCBase {
 	private IEnumerator _redrawFull(GamePlayManager gm, System.Func<List<Chessman>, List<Chessman>> customizeShuffle, Action done, bool verify)
 	{
         const float animDuration = 0.5f;
-        const float animDelat = 0.1f;
+        const float animDelay = 0.1f;
         
       	int needMoveCount = 0;
         int finishedMoveCount = 0;
@@ -193,7 +193,7 @@ public class DCPlayer : DCBase {
             				didMoveBackChessman(gm, customizeShuffle, done);
             			}
             		}
-            	}, animDuration, animDelat * needMoveCount);
+            	}, animDuration, animDelay * needMoveCount);
             	needMoveCount++;
             }
         }
@@ -308,7 +308,7 @@ public class DCPlayer : DCBase {
     public void drawFullChessman(GamePlayManager gm, Action done = null)
     {
         const float animDuration = 0.5f;
-        const float animDelat = 0.1f;
+        const float animDelay = 0.1f;
 
         int totalNum = 0;
         // Fills slots in order and stops at the first empty pop, leaving later slots as they were.
@@ -331,7 +331,7 @@ public class DCPlayer : DCBase {
                     totalNum--;
                     if (totalNum == 0 && done != null)
                         done();
-                }, animDuration, animDelat * i);
+                }, animDuration, animDelay * i);
             }
         }
         
