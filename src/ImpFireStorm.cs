@@ -159,19 +159,19 @@ public class ImpFireStorm : ComponentImplement
 
     protected virtual List<Chessman> getTargetList(GamePlayManager gm)
     {
-        // The camp that is hit matches the caster's own camp value; as for the fireball, a dungeon
+        // The camp that is hit is the other one from the caster's; as for the fireball, a dungeon
         // caster chooses with the ImmuneLeaderSkill filter and any other with Regular.
         if(_chessman.camp == DCPlayer.Camp.Dungeon)
         {
             return gm.bf.unitController.getChessmanList(
-                DCPlayer.Camp.Dungeon, 
+                DCPlayer.Camp.Hero, 
                 UnitController.CapabilityFilterLevel.ImmuneLeaderSkill
             );
         }
         else
         {
             return gm.bf.unitController.getChessmanList(
-                DCPlayer.Camp.Hero, 
+                DCPlayer.Camp.Dungeon, 
                 UnitController.CapabilityFilterLevel.Regular
             );
         }

@@ -261,6 +261,7 @@ public class ResetMap : ChessmanComponent, IBattleEnd
                     yield return gm.bf.chestController.onChessmanEnterBattlefield(c);
                     var didEnterData = gm.eventCenter.defaultData(ChessmanComponent.Type.DidEnterBattlefield);
                     didEnterData["chessman"] = c;
+                    gm.eventCenter.pushEvent(ChessmanComponent.Type.DidEnterBattlefield, c, didEnterData);
                 }
                 else
                 {

@@ -74,7 +74,7 @@ public class TestImmuneLeaderSkill : GamePlayTestScript {
             new Vector3(2, 2)
         };
         DungeonChessmanStartData[] startData = new DungeonChessmanStartData[1];
-        startData[0] = new DungeonChessmanStartData("0", points[0], DCPlayer.Camp.Hero);
+        startData[0] = new DungeonChessmanStartData("0", points[0], DCPlayer.Camp.Dungeon);
         startData[0].customize = immuneLeaderSkillChessmanData(0, 4, 4).toJson();
         resetBattlefield(startData);
 

@@ -206,6 +206,20 @@ public class BattleTests : IDisposable
 	}
 
 	[Fact]
+	public void AHerosFireStormBurnsTheDungeonsUnitsAndSparesItsOwn()
+	{
+		play(d => d.heroLeaderList[0] = "{\"id\":\"hero_1_cyanogen\",\"components\":[{\"type\":\"ChessmanAction\",\"name\":\"ActionOnBattlefield\",\"param\":{\"name\":\"ImpFireStorm\",\"param\":\"{\\\"actionSP\\\":\\\"1\\\"}\"}}]}");
+		Chessman enemy = unitAt(2, 2), own = unitAt(4, 0);
+		float enemyHp = enemy.hp, ownHp = own.hp;
+		tap(pathOf(gm.hero.leader[0].transform));
+		tap("Game/ui/skillDialog/skillIcon0");
+		tap(flagAt(2, 2));
+		until(() => idle && gm.hero.didPlayAnyLeader);
+		Assert.True(enemy.hp < enemyHp);
+		Assert.Equal(ownHp, own.hp);
+	}
+
+	[Fact]
 	public void APassRunsTheDungeonsStrategyWhichPlaysItsCard()
 	{
 		play();
@@ -237,6 +251,15 @@ public class BattleTests : IDisposable
 		Assert.Null(unitAt(3, 2));
 		Assert.Equal(gm.heroGraveyardStack.transform, weak.transform.parent);
 		Assert.Equal(2, gm.currentTurnNumber);
+	}
+
+	[Fact]
+	public void AResetMapsNewUnitEntersTheBattlefieldAndItsEnterHandlersRun()
+	{
+		play(d => d.startPoints[1].customize = "{\"tag\":[\"key\"],\"components\":[{\"type\":\"BattleEnd\",\"name\":\"ResetMap\",\"param\":{\"tag\":\"key\",\"moveTo\":\"4,0\",\"units\":\"Dungeon,5,1,3\"}}]}");
+		pass();
+		Assert.Equal("5", unitAt(1, 3).id);
+		Assert.Contains(gm.bf.unitController.getNearChessman(new Vector3(1, 3)), c => c.id == "1" && c.camp == DCPlayer.Camp.Dungeon);
 	}
 
 	[Fact]
